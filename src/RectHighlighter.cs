@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class RectHighlighter : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace Sniper.Menu
+{
+	public class ContextMenuMessageBox : BaseMessageBox
+	{
+	}
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Sniper.Menu.CustomUI
+{
+	public class GridLayoutDynamic : GridLayoutGroup
+	{
+		public enum ExpandType { Horizontal, Vertical, None}
+		public ExpandType ChildExpand;
+		
+		public override void CalculateLayoutInputHorizontal()
+		{
+			Vector2 parentSize = transform.root.GetComponent<RectTransform>().rect.size;
+
+			Vector2 childSize = cellSize;
+			if (ChildExpand == ExpandType.Horizontal)
+				childSize.x = (parentSize.x - (padding.left + padding.right + spacing.x * constraintCount)) / constraintCount;
+			
+			cellSize = childSize;
+			
+			base.CalculateLayoutInputHorizontal();
+		}
+		
+		public override void CalculateLayoutInputVertical()
+		{
+			Vector2 parentSize = transform.root.GetComponent<RectTransform>().rect.size;
+			
+			Vector2 childSize = cellSize;
+			if (ChildExpand == ExpandType.Vertical)
+				childSize.y = (parentSize.y - (padding.top + padding.bottom + spacing.y * constraintCount)) / constraintCount;
+			
+			cellSize = childSize;
+			
+			base.CalculateLayoutInputVertical();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Sniper.Menu
+{
+	public class LvlUpMessageBox : BaseMessageBox
+	{
+	}
+}

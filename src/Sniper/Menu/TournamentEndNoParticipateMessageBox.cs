@@ -1,0 +1,13 @@
+namespace Sniper.Menu
+{
+	using UnityEngine;
+	using UnityEngine.UI;
+
+	public class TournamentEndNoParticipateMessageBox : BaseMessageBox
+	{
+		public TournamentEndNoParticipateMessageBox()
+		{
+
+		}
+	}
+}
