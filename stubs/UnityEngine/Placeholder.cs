@@ -1,0 +1,4 @@
+// Stands in for the Unity engine (UnityEngine): placeholder until the engine stand-in lands.
+namespace UnityEngine
+{
+}
