@@ -1,12 +1,185 @@
-// The start: plays Unity's part for the game. Not written yet: it starts nothing.
+// The start: plays Unity's part for the game: the frame loop, and typed lines standing for taps.
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
 namespace Host
 {
     public static class Program
     {
         public static int Main(string[] args)
         {
-            System.Console.WriteLine("The host does not start anything yet.");
+            var lines = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    lines.Add(line);
+                }
+                lines.Add("quit");
+            });
+            reader.IsBackground = true;
+            reader.Start();
+
+            Game.Start();
+            Console.WriteLine("host: game server stand-in at " + Game.ServerAddress + ", data in " + StandIn.DataPath);
+            StandIn.PaceToWallClock = true;
+            bool quit = false;
+            while (!quit && !StandIn.QuitRequested)
+            {
+                while (lines.TryTake(out string line))
+                {
+                    if (line.Trim() == "quit")
+                    {
+                        quit = true;
+                        break;
+                    }
+                    Console.WriteLine("> " + line);
+                    Console.WriteLine(Execute(line));
+                }
+                StandIn.Frame();
+            }
+            Game.Stop();
             return 0;
+        }
+
+        /// <summary>
+        /// Carries out one typed line: "back" presses Escape; "Type Member [args]" calls a public method of the live
+        /// component of that type (as a tap on the button wired to it would) or reads a public field or property.
+        /// Returns what came back, or why it could not be done.
+        /// </summary>
+        public static string Execute(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return "";
+            }
+            if (words[0] == "back")
+            {
+                StandIn.PressKey(KeyCode.Escape);
+                return "ok: Escape";
+            }
+            if (words.Length < 2)
+            {
+                return "error: say 'Type Method [args]', 'back' or 'quit'";
+            }
+            Type type = FindType(words[0]);
+            if (type == null)
+            {
+                return "error: no component type " + words[0];
+            }
+            string[] args = words.Skip(2).ToArray();
+            var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .Where(m => m.Name == words[1] && m.GetParameters().Length >= args.Length
+                    && m.GetParameters().Skip(args.Length).All(p => p.IsOptional)).ToArray();
+            MemberInfo member = methods.Length > 0 ? null : (MemberInfo)type.GetProperty(words[1]) ?? type.GetField(words[1]);
+            if (methods.Length == 0 && member == null)
+            {
+                return "error: " + type.Name + " has no public method, property or field " + words[1] + " taking " + args.Length + " argument(s)";
+            }
+            bool isStatic = methods.Length > 0 ? methods.All(m => m.IsStatic)
+                : member is PropertyInfo property ? property.GetGetMethod().IsStatic : ((FieldInfo)member).IsStatic;
+            object target = null;
+            if (!isStatic)
+            {
+                target = Wire.FindAny(type);
+                if (target == null)
+                {
+                    return "error: no live " + type.Name;
+                }
+            }
+            try
+            {
+                if (member != null)
+                {
+                    return "= " + Show(member is PropertyInfo p ? p.GetValue(target) : ((FieldInfo)member).GetValue(target));
+                }
+                foreach (MethodInfo method in methods)
+                {
+                    object[] values;
+                    if (TryConvert(method.GetParameters(), args, out values))
+                    {
+                        object result = method.Invoke(method.IsStatic ? null : target, values);
+                        return method.ReturnType == typeof(void) ? "ok" : "= " + Show(result);
+                    }
+                }
+                return "error: the arguments do not fit " + type.Name + "." + words[1];
+            }
+            catch (TargetInvocationException e)
+            {
+                return "error: " + e.InnerException.GetType().Name + ": " + e.InnerException.Message;
+            }
+        }
+
+        private static Type FindType(string name)
+        {
+            foreach (Assembly assembly in new[] { typeof(Sniper.ApplicationManager).Assembly, typeof(StandIn).Assembly })
+            {
+                Type type = assembly.GetTypes().FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
+                if (type != null)
+                {
+                    return type;
+                }
+            }
+            return null;
+        }
+
+        private static bool TryConvert(ParameterInfo[] parameters, string[] args, out object[] values)
+        {
+            values = new object[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                if (i >= args.Length)
+                {
+                    values[i] = parameters[i].DefaultValue;
+                    continue;
+                }
+                Type type = parameters[i].ParameterType;
+                string arg = args[i];
+                try
+                {
+                    if (type.IsEnum)
+                    {
+                        values[i] = Enum.Parse(type, arg, true);
+                    }
+                    else if (type == typeof(string) || type == typeof(object))
+                    {
+                        values[i] = arg;
+                    }
+                    else if (type == typeof(bool) || type == typeof(int) || type == typeof(float) || type == typeof(long) || type == typeof(double))
+                    {
+                        values[i] = Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+                    }
+                    else
+                    {
+                        return false;
+                    }
+                }
+                catch (FormatException)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private static string Show(object value)
+        {
+            if (value == null)
+            {
+                return "null";
+            }
+            if (value is UnityEngine.Object unityObject)
+            {
+                return unityObject.name + " (" + value.GetType().Name + ")";
+            }
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
     }
 }

@@ -2,7 +2,6 @@ using ExitGames.Client.Photon;
 using Sniper.GameModes;
 using Sniper.Controllers;
 using Sniper.Entity;
-using Sniper.Events;
 using Sniper.Misc;
 using Sniper.Networking;
 using Sniper.Menu.CustomUI;
@@ -48,7 +47,7 @@ namespace Sniper
             Observer.DispatchGameEvent(GameEvent.InitStarted, true);
 
             ModeType currentGameType = MatchInformation.Instance.GameMode.GetModeType();
-            if (currentGameType == ModeType.Random || currentGameType == ModeType.Career)
+            if (currentGameType == ModeType.Multiplayer || currentGameType == ModeType.Career)
             {
                 MobileServicesManager.Instance.InitForGameScene();
             }
@@ -99,7 +98,7 @@ namespace Sniper
                         difficulty = Mathf.Lerp(1, 4, 1f / (DataHolder.Player.Level - 2f));  //LERP PLAYER LEVEL 2-15 TO AI KILL CHANCE 4-1
                     }
 
-                    yield return controller.Init(!Online, difficulty);
+                    yield return controller.Init(new object[] { !Online, difficulty });
 
                 }
                 else if (controller is ShootController)

@@ -1,11 +1,42 @@
-// Stands in for the game's server: placeholder until the server stand-in lands.
+// Stands in for the game's server: runs the stand-in alone on 127.0.0.1 (--port N, or env SNIPER_SERVER_PORT; none or 0 = a free port).
+using System;
+using System.Threading;
+
 namespace GameServer
 {
     public static class Program
     {
         public static int Main(string[] args)
         {
-            System.Console.WriteLine("GameServer: not written yet");
+            int port = 0;
+            string setting = Environment.GetEnvironmentVariable("SNIPER_SERVER_PORT");
+            for (int i = 0; i + 1 < args.Length; i++)
+            {
+                if (args[i] == "--port")
+                {
+                    setting = args[i + 1];
+                }
+            }
+            if (!string.IsNullOrEmpty(setting) && (!int.TryParse(setting, out port) || port < 0 || port > 65535))
+            {
+                Console.Error.WriteLine("GameServer: bad port '" + setting + "'");
+                return 2;
+            }
+
+            Server server = new Server();
+            server.Log = Console.Out;
+            server.Start(port);
+            Console.WriteLine("GameServer listening on " + server.Url);
+
+            ManualResetEvent stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (sender, e) =>
+            {
+                e.Cancel = true;
+                stop.Set();
+            };
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => stop.Set();
+            stop.WaitOne();
+            server.Stop();
             return 0;
         }
     }

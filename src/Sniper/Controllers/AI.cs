@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using BansheeGz.BGSpline.Components;
 using BansheeGz.BGSpline.Curve;
 using Facebook.Unity;
-using Sniper.Controllers.Bots;
 using Sniper.Entity;
 using Sniper.Misc;
 using Sniper.Utils;
@@ -130,7 +129,7 @@ namespace Sniper.Controllers
                 desiredRotationEuler.y += UnityEngine.Random.Range(-3f, 3f)*WeaponController.Compensation;
             }
 
-            if (WeaponController.CurrentWeapon.AimType == AimType.Scope95)
+            if (WeaponController.CurrentWeapon.AimType == AimType.IronSight)
             {
                 desiredRotationEuler.x -= 4f;
             }

@@ -2,17 +2,14 @@ using UnityEngine;
 using System.Collections;
 using Sniper.Misc;
 using Sniper.Menu;
-using Sniper.Menu.NavigationStack;
 using Sniper.Entity;
 using Sniper.GameModes;
-using Sniper.Entity.TransitionWindows;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
 using Sniper.Controllers;
 using Sniper.Menu.CustomUI;
 using System;
 using System.Collections.Generic;
-using Sniper.Misc.ServerRequests;
 using Sniper.Utils;
 using Sniper.Entity.Career;
 
@@ -908,7 +905,7 @@ namespace Sniper.Controllers
 		{
 			switch (eventToDispatch)
 			{
-				case GameEvent.Shoot:
+				case nameof(GameEvent.Shoot):
 					if (MatchController.CanShoot)
 					{
 						Vector3 cameraRotation = Camera.main.transform.rotation.eulerAngles;

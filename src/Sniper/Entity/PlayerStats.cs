@@ -77,7 +77,7 @@ namespace Sniper.Entity
 		{
 			Observer.Subscribe(GameEvent.MatchResultsReady, OnMatchResults);
 			Observer.Subscribe(GameEvent.MatchStarted, OnMatchStarted);
-			Observer.Subscribe(GameEvent.ScoresUpdated, OnScoresUpdated);
+			Observer.Subscribe(GameEvent.UpdateScores, OnScoresUpdated);
 		}
 
 		private static void OnMatchStarted(object data)

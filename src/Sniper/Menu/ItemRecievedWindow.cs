@@ -154,7 +154,7 @@ namespace Sniper.Menu
                 case 2:
                     sequence.append(() =>
                     {
-                        ParticleSystem ps = CustomUI.Animations.EmissionAnimation.Emit(_reward.transform.position, (_reward.Type == Entity.Reward.RewardType.Currency) ? _menuManager.GetCurrencyViewWorldPos() : _menuManager.GetSuperCurrencyViewWorldPos(), _reward.Type);
+                        CustomUI.Animations.EmissionAnimation.Emit(_reward.transform.position, (_reward.Type == Entity.Reward.RewardType.Currency) ? _menuManager.GetCurrencyViewWorldPos() : _menuManager.GetSuperCurrencyViewWorldPos(), _reward.Type);
                         _reward.Spend();
                     });
                     sequence.append(1f);

@@ -2,7 +2,6 @@ using Sniper.Entity;
 using Sniper.GameModes;
 using Sniper.Misc;
 using Sniper.Networking;
-using Sniper.Utils.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -16,7 +16,7 @@ namespace Sniper.Menu
 			this._facebookQuestItem.InitFacebookQuest();
 			if (Misc.DailyQuestsManager.CurrentQuest != null)
 			{
-				this._mainQuestItem.Init(Misc.DailyQuestsManager.CurrentQuest.Message, (Misc.DailyQuestsManager.CurrentQuest.RewardType == 0 ? CustomUI.CurrencyType.coins : CustomUI.CurrencyType.dollars), Misc.DailyQuestsManager.CurrentQuest.Reward, Misc.DailyQuestsManager.Quest.QuestGoal.RewardClaimed ? State.Complete : State.Active);
+				this._mainQuestItem.Init(Misc.DailyQuestsManager.CurrentQuest.Message, (Misc.DailyQuestsManager.CurrentQuest.RewardType == 0 ? CustomUI.CurrencyType.coins : CustomUI.CurrencyType.dollars), Misc.DailyQuestsManager.CurrentQuest.Reward, Misc.DailyQuestsManager.Quest.QuestGoal.RewardClaimed ? State.Closed : State.Open);
 				if (!Misc.DailyQuestsManager.CurrentQuest.Goal.IsComplete)
 				{
 					this._mainQuestItem.SetProgress(Misc.DailyQuestsManager.CurrentQuest.Goal.CurrentValue, Misc.DailyQuestsManager.CurrentQuest.Goal.DesiredValue);

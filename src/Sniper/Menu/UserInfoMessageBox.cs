@@ -1,4 +1,3 @@
-using Sniper.CustomUtils;
 using Sniper.Entity;
 using Sniper.Menu.CustomUI;
 using Sniper.Menu.CustomUI.Animations;

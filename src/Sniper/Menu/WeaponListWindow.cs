@@ -159,7 +159,7 @@ namespace Sniper.Menu
         {
             _openedArsenal = (AimType)choice;
             _scrollList.content = _weaponListContainers[choice].GetComponent<RectTransform>();
-            _scrollList.Init(centerElement: true);
+            _scrollList.Init(reset: true);
 
             for (int i = 0; i < _aimTypeButtons.Length; i++)
             {

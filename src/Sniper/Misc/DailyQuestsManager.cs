@@ -12,7 +12,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Sniper.Entity;
 using Sniper.GameModes;
-using Sniper.Lobby;
 using Sniper.Menu;
 using Sniper.Networking;
 using Sniper.Utils;
@@ -31,8 +30,8 @@ namespace Sniper.Misc
         /// </summary>
         static DailyQuestsManager()
         {
-            Observer.Subscribe(GameEvent.MatchResults, OnMatchResults);
-            Observer.Subscribe(GameEvent.HitsUpdated, OnScoresUpdated);
+            Observer.Subscribe(GameEvent.MatchResultsReady, OnMatchResults);
+            Observer.Subscribe(GameEvent.UpdateScores, OnScoresUpdated);
         }
 
         public static Quest CurrentQuest { get; private set; }

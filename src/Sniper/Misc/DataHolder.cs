@@ -420,7 +420,7 @@ namespace Sniper.Misc
             /// </summary>
             public void AddWeapon(int id, int level)
             {
-                if (Weapons.Contains(id))
+                if (HasWeapon(id))
                 {
                     for (int i = 0; i < Weapons.Length; i++)
                     {

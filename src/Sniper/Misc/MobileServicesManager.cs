@@ -140,10 +140,10 @@ namespace Sniper.Misc
         private void OnMatchResult(object args)
         {
             ModeType mode = MatchInformation.Instance.GameMode.GetModeType();
-            if (mode == ModeType.PushPush || mode == ModeType.Career)
+            if (mode == ModeType.Multiplayer || mode == ModeType.Career)
             {
                 bool isWin = (bool)(((object[])args)[0]);
-                if (isWin && mode == ModeType.PushPush)
+                if (isWin && mode == ModeType.Multiplayer)
                 {
                     UnlockAchievement(Achievement.FirstWin);
                     ProgressAchievement(Achievement.Win10, 1);
@@ -160,7 +160,7 @@ namespace Sniper.Misc
                 switch (MatchInformation.Instance.GameMode.GetAimType())
                 {
                     case AimType.IronSight:
-                        if (mode == ModeType.PushPush)
+                        if (mode == ModeType.Multiplayer)
                         {
                             UnlockAchievement(Achievement.MatchIronSight);
                             ProgressAchievement(Achievement.MatchIronSight10, 1);
@@ -169,7 +169,7 @@ namespace Sniper.Misc
                         }
                         break;
                     case AimType.Marksman:
-                        if (mode == ModeType.PushPush)
+                        if (mode == ModeType.Multiplayer)
                         {
                             UnlockAchievement(Achievement.MatchMarksman);
                             ProgressAchievement(Achievement.MatchMarksman10, 1);
@@ -178,7 +178,7 @@ namespace Sniper.Misc
                         }
                         break;
                     case AimType.Sniper:
-                        if (mode == ModeType.PushPush)
+                        if (mode == ModeType.Multiplayer)
                         {
                             UnlockAchievement(Achievement.MatchSniper);
                             ProgressAchievement(Achievement.MatchSniper10, 1);
@@ -197,7 +197,7 @@ namespace Sniper.Misc
 
         private void ProcessScore(object args)
         {
-            if (MatchInformation.Instance.GameMode.GetModeType() == ModeType.PushPush || MatchInformation.Instance.GameMode.GetModeType() == ModeType.Career)
+            if (MatchInformation.Instance.GameMode.GetModeType() == ModeType.Multiplayer || MatchInformation.Instance.GameMode.GetModeType() == ModeType.Career)
             {
                 object[] parameters = ((object[])args);
                 if ((bool)parameters[0])

@@ -158,11 +158,11 @@ namespace Sniper.Misc
             }
             else if (_androidCurrencyIds.ContainsKey(id))
             {
-                MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved,MenuManager.WindowShowMode.OnTopOfPrevious, CurrencyType.coins, _androidCurrencyIds[id], "in_app");
+                MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved,MenuManager.WindowShowMode.OnTopOfPrevious, new object[] { CurrencyType.coins, _androidCurrencyIds[id], "in_app" });
             }
             else if (_androidSuperCurrencyIds.ContainsKey(id))
             {
-                MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious, CurrencyType.dollars, _androidSuperCurrencyIds[id], "in_app");
+                MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious, new object[] { CurrencyType.dollars, _androidSuperCurrencyIds[id], "in_app" });
             }
             else
             {

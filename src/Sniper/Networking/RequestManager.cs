@@ -124,7 +124,7 @@ namespace Sniper.Networking
 			_instance = this;
 
 			// subscribe for events
-			for(NetworkingEvent i = NetworkingEvent.Initiate; i <= NetworkingEvent.GetCrossPromo; ++i)
+			for(NetworkingEvent i = NetworkingEvent.Initiate; i <= NetworkingEvent.Mock; ++i)
 			{
 				NetworkingObserver.Subscribe(i, StartRequest);
 			}

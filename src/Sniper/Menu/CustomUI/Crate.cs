@@ -89,7 +89,7 @@ namespace Sniper.Menu.CustomUI
                 if (UnityEngine.Random.Range(0, 2) == 0)//reduce payment when reveive money
                     value /= 2;
 
-                MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious, curType, value, "crate_weapon_compensation");
+                MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious, new object[] { curType, value, "crate_weapon_compensation" });
             }
             else
             {

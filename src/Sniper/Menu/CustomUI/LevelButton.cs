@@ -49,7 +49,7 @@ namespace Sniper.Menu.CustomUI
 			}
 			else
 			{
-                MessageBoxManager.ShowInfoMessage("Error", "You must have at least level " + Level.MinEnterLevel + " to enter.");    
+                MessageBoxManager.ShowInfoMessage("Error", "You must have at least level " + Level.MinEnterLevel + " to enter.", YesNoCancelMessageBox.MessageBoxFormat.Ok);    
 			}
 		}
 	}

@@ -99,7 +99,7 @@ namespace Sniper.Menu.CustomUI
                 var curType = coinsValue > 0 ? CurrencyType.dollars : CurrencyType.coins;
                 int val = coinsValue > 0 ? coinsValue : cashValue;
 
-                MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious, curType, val, "quest");
+                MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious, new object[] { curType, val, "quest" });
 
                 _state = State.Closed;
                 DailyQuestsManager.Quest.QuestGoal.RewardClaimed = true;

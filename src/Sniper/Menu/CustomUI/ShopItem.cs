@@ -90,7 +90,7 @@ namespace Sniper.Menu.CustomUI
                         if (result == ShowResult.Finished)
                         {
                             MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious,
-                                CurrencyToGet, ValueToGet, "shop_money_for_ad");
+                                new object[] { CurrencyToGet, ValueToGet, "shop_money_for_ad" });
                         }
                     }
                 });

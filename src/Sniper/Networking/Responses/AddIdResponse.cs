@@ -14,13 +14,13 @@ namespace Sniper.Networking.Responses
 			{
 				if(PlayerPrefs.GetInt("FbRewardPayed", 0) == 1)
 				{
-					MessageBoxManager.ShowInfoMessage("Reward", "You have already collected your reward.");
+					MessageBoxManager.ShowInfoMessage("Reward", "You have already collected your reward.", YesNoCancelMessageBox.MessageBoxFormat.Ok);
 				}
 				else
 				{
 					MessageBoxManager.ShowInfoMessage("Reward", "You are rewarded 10 dollars for FB login!", YesNoCancelMessageBox.MessageBoxFormat.Ok, false, () =>
 					{
-						CommonUtils.ChangePlayerBalance(CurrencyType.Coins, 10, "facebook_login");
+						CommonUtils.ChangePlayerBalance(0, 10, "facebook_login");
 						PlayerPrefs.SetInt("FbRewardPayed", 1);
 					});
 				}

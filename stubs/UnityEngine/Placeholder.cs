@@ -1,4 +1,0 @@
-// Stands in for the Unity engine (UnityEngine): placeholder until the engine stand-in lands.
-namespace UnityEngine
-{
-}

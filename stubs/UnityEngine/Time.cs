@@ -1,0 +1,46 @@
+// Stands in for the Unity engine (UnityEngine): Time (game time advanced by a fixed step each frame).
+namespace UnityEngine
+{
+    public static class Time
+    {
+        /// <summary>Game seconds since the start (scaled).</summary>
+        public static float time
+        {
+            get { return Engine.InFixedUpdate ? Engine.FixedTime : Engine.GameTime; }
+        }
+
+        /// <summary>The last frame's game seconds (scaled); inside FixedUpdate the fixed step.</summary>
+        public static float deltaTime
+        {
+            get { return Engine.InFixedUpdate ? Engine.FixedDeltaTime : Engine.DeltaTime; }
+        }
+
+        public static float unscaledDeltaTime
+        {
+            get { return Engine.UnscaledDeltaTime; }
+        }
+
+        /// <summary>Advances by StandIn.FrameStep every frame, whatever the time scale.</summary>
+        public static float realtimeSinceStartup
+        {
+            get { return Engine.RealTime; }
+        }
+
+        public static float timeScale
+        {
+            get { return Engine.TimeScale; }
+            set { Engine.TimeScale = value < 0f ? 0f : value; }
+        }
+
+        public static float fixedDeltaTime
+        {
+            get { return Engine.FixedDeltaTime; }
+            set { Engine.FixedDeltaTime = value; }
+        }
+
+        public static int frameCount
+        {
+            get { return Engine.FrameCount; }
+        }
+    }
+}
