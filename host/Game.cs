@@ -1,6 +1,10 @@
 // The start: sets the engine stand-in's settings, starts the game server stand-in and registers the two scenes.
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -31,6 +35,8 @@ namespace Host
             }
             StandIn.Reset();
             PhotonStandIn.Reset();
+            Facebook.Unity.FacebookStandIn.Reset();
+            GooglePlayGames.PlayGamesStandIn.Reset();
             Wire.Roots.Clear();
             ResetStatics(typeof(Sniper.ApplicationManager).Assembly);
 
@@ -54,17 +60,16 @@ namespace Host
         /// <summary>Maps (or unmaps) the server's and the reachability check's host names to the server stand-in.</summary>
         public static void SetReachable(bool reachable)
         {
-            foreach (string host in ServerHosts)
+            foreach (string host in ServerHosts.Append(ReachabilityHost))
             {
-                StandIn.MapHost(host, ServerAddress);
-            }
-            if (reachable)
-            {
-                StandIn.MapHost(ReachabilityHost, ServerAddress);
-            }
-            else
-            {
-                StandIn.UnmapHost(ReachabilityHost);
+                if (reachable)
+                {
+                    StandIn.MapHost(host, ServerAddress);
+                }
+                else
+                {
+                    StandIn.UnmapHost(host);
+                }
             }
         }
 
@@ -78,27 +83,87 @@ namespace Host
             }
         }
 
-        /// <summary>A new launch starts with the game's static state as its initializers leave it.</summary>
+        private static List<KeyValuePair<FieldInfo, object>> _launchState;
+
+        /// <summary>
+        /// A new launch starts with the game's static state as its static constructors leave it: the first start records
+        /// that state (the static fields, and the collections inside the objects they hold), later starts put it back.
+        /// </summary>
         private static void ResetStatics(Assembly assembly)
         {
-            foreach (Type type in assembly.GetTypes())
+            if (_launchState == null)
             {
-                if (type.IsGenericTypeDefinition)
+                _launchState = new List<KeyValuePair<FieldInfo, object>>();
+                foreach (Type type in assembly.GetTypes())
                 {
-                    continue;
-                }
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!field.IsLiteral && !field.IsInitOnly)
+                    if (!type.IsGenericTypeDefinition)
                     {
-                        field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                        RuntimeHelpers.RunClassConstructor(type.TypeHandle);
                     }
                 }
-                if (type.TypeInitializer != null)
+                foreach (Type type in assembly.GetTypes())
                 {
-                    type.TypeInitializer.Invoke(null, null);
+                    foreach (FieldInfo field in StaticFields(type))
+                    {
+                        object value = field.GetValue(null);
+                        _launchState.Add(new KeyValuePair<FieldInfo, object>(field, value));
+                        if (value != null && value.GetType().Assembly == assembly)
+                        {
+                            foreach (FieldInfo inner in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                            {
+                                _launchState.Add(new KeyValuePair<FieldInfo, object>(inner, Copy(inner.GetValue(value))));
+                            }
+                        }
+                    }
                 }
             }
+            object owner = null;
+            foreach (var entry in _launchState)
+            {
+                if (entry.Key.IsStatic)
+                {
+                    owner = entry.Value;
+                    entry.Key.SetValue(null, entry.Value);
+                }
+                else
+                {
+                    entry.Key.SetValue(owner, Copy(entry.Value));
+                }
+            }
+        }
+
+        private static IEnumerable<FieldInfo> StaticFields(Type type)
+        {
+            if (type.IsGenericTypeDefinition)
+            {
+                return new FieldInfo[0];
+            }
+            return type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                .Where(field => !field.IsLiteral && !field.IsInitOnly);
+        }
+
+        /// <summary>A fresh copy of a dictionary or list (and of the lists it holds); other values as they are.</summary>
+        private static object Copy(object value)
+        {
+            if (value is IDictionary dictionary)
+            {
+                var copy = (IDictionary)Activator.CreateInstance(value.GetType());
+                foreach (DictionaryEntry item in dictionary)
+                {
+                    copy.Add(item.Key, Copy(item.Value));
+                }
+                return copy;
+            }
+            if (value is IList list && !value.GetType().IsArray)
+            {
+                var copy = (IList)Activator.CreateInstance(value.GetType());
+                foreach (object item in list)
+                {
+                    copy.Add(item);
+                }
+                return copy;
+            }
+            return value;
         }
     }
 }

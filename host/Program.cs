@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Host
 {
@@ -76,12 +77,11 @@ namespace Host
             }
             string[] args = words.Skip(2).ToArray();
             var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .Where(m => m.Name == words[1] && m.GetParameters().Length >= args.Length
-                    && m.GetParameters().Skip(args.Length).All(p => p.IsOptional)).ToArray();
+                .Where(m => m.Name == words[1]).ToArray();
             MemberInfo member = methods.Length > 0 ? null : (MemberInfo)type.GetProperty(words[1]) ?? type.GetField(words[1]);
             if (methods.Length == 0 && member == null)
             {
-                return "error: " + type.Name + " has no public method, property or field " + words[1] + " taking " + args.Length + " argument(s)";
+                return "error: " + type.Name + " has no public method, property or field " + words[1];
             }
             bool isStatic = methods.Length > 0 ? methods.All(m => m.IsStatic)
                 : member is PropertyInfo property ? property.GetGetMethod().IsStatic : ((FieldInfo)member).IsStatic;
@@ -103,7 +103,7 @@ namespace Host
                 foreach (MethodInfo method in methods)
                 {
                     object[] values;
-                    if (TryConvert(method.GetParameters(), args, out values))
+                    if (TryConvert(method.GetParameters(), args, target as Component, out values))
                     {
                         object result = method.Invoke(method.IsStatic ? null : target, values);
                         return method.ReturnType == typeof(void) ? "ok" : "= " + Show(result);
@@ -130,21 +130,36 @@ namespace Host
             return null;
         }
 
-        private static bool TryConvert(ParameterInfo[] parameters, string[] args, out object[] values)
+        /// <summary>
+        /// Converts the typed words to the method's parameters; a pointer event takes two numbers, the pointer's offset
+        /// from the tapped component's position. False when the words do not fit.
+        /// </summary>
+        private static bool TryConvert(ParameterInfo[] parameters, string[] args, Component target, out object[] values)
         {
             values = new object[parameters.Length];
+            int next = 0;
             for (int i = 0; i < parameters.Length; i++)
             {
-                if (i >= args.Length)
+                if (next >= args.Length)
                 {
+                    if (!parameters[i].IsOptional)
+                    {
+                        return false;
+                    }
                     values[i] = parameters[i].DefaultValue;
                     continue;
                 }
                 Type type = parameters[i].ParameterType;
-                string arg = args[i];
+                string arg = args[next++];
                 try
                 {
-                    if (type.IsEnum)
+                    if (type == typeof(PointerEventData) && next < args.Length)
+                    {
+                        Vector3 origin = target != null ? target.transform.position : Vector3.zero;
+                        var offset = new Vector3(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(args[next++], CultureInfo.InvariantCulture), 0f);
+                        values[i] = new PointerEventData(EventSystem.current) { position = origin + offset };
+                    }
+                    else if (type.IsEnum)
                     {
                         values[i] = Enum.Parse(type, arg, true);
                     }
@@ -161,12 +176,12 @@ namespace Host
                         return false;
                     }
                 }
-                catch (FormatException)
+                catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
                 {
                     return false;
                 }
             }
-            return true;
+            return next == args.Length;
         }
 
         private static string Show(object value)

@@ -141,7 +141,7 @@ namespace GooglePlayGames
         /// <summary>The achievement with this id (locked until unlocked); null while signed out.</summary>
         public Achievement GetAchievement(string achievementId)
         {
-            if (!_authenticated)
+            if (!_authenticated || achievementId == null)
             {
                 return null;
             }

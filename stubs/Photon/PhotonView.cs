@@ -67,11 +67,6 @@ public class PhotonStream
 
     public bool isWriting { get; private set; }
 
-    public int Count
-    {
-        get { return _values.Count; }
-    }
-
     public void SendNext(object obj)
     {
         if (isWriting)
@@ -88,11 +83,6 @@ public class PhotonStream
             return null;
         }
         return _values.Dequeue();
-    }
-
-    public object[] ToArray()
-    {
-        return _values.ToArray();
     }
 }
 

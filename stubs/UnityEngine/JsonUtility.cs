@@ -127,7 +127,10 @@ namespace UnityEngine
                     {
                         if (stub)
                         {
-                            list.Add(field);
+                            if (!field.IsDefined(typeof(NonSerializedAttribute), false))
+                            {
+                                list.Add(field);
+                            }
                         }
                         else if (!field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false)
                             && (field.IsPublic || field.IsDefined(typeof(SerializeField), true))

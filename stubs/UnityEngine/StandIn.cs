@@ -39,11 +39,6 @@ namespace UnityEngine
             get { return Engine.QuitRequested; }
         }
 
-        static StandIn()
-        {
-            Hosts.ReadEnvironment();
-        }
-
         /// <summary>Maps a host name to "127.0.0.1:port": WWW sends requests for it there, as plain http.</summary>
         public static void MapHost(string hostName, string address)
         {

@@ -268,8 +268,8 @@ namespace Sniper.Misc
                 return;
             }
 
-            // args must be an object array with a bool in its first slot.
-            bool won = (bool)((object[])args)[0];
+            // A won match sends an object array with true in its first slot; the tutorial sends its score.
+            bool won = args is object[] && (bool)((object[])args)[0];
 
             var hash = new Hashtable();
             // The "AimType" key meets a goal condition of that name. The value is the aim type's

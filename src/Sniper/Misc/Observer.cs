@@ -85,7 +85,7 @@ namespace Sniper.Misc
         {
             if (_events.ContainsKey(eventType))
             {
-                foreach (EventHandler handler in _events[eventType])
+                foreach (EventHandler handler in new List<EventHandler>(_events[eventType]))
                 {
                     handler(args);
                 }

@@ -11,7 +11,8 @@ namespace UnityEngine.Events
     /// <summary>The listener list shared by UnityEvent and UnityEvent&lt;T0&gt;.</summary>
     public abstract class UnityEventBase
     {
-        private readonly List<Delegate> m_Listeners = new List<Delegate>();
+        // Listeners added at run time are not part of what Instantiate copies (as Unity).
+        [NonSerialized] private readonly List<Delegate> m_Listeners = new List<Delegate>();
 
         protected void AddDelegate(Delegate listener)
         {

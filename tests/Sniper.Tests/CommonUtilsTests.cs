@@ -1,0 +1,51 @@
+using Sniper.Utils;
+using UnityEngine;
+using Xunit;
+
+namespace Sniper.Tests
+{
+    public class CommonUtilsTests
+    {
+        [Fact]
+        public void LevelAndBarAgreeAtEveryThreshold()
+        {
+            Assert.Equal(1, CommonUtils.ExpToLevel(0));
+            for (int exp = 0; exp < 30000; exp += 7)
+            {
+                int level = CommonUtils.ExpToLevel(exp);
+                int start = CommonUtils.GetExpToCutOff(exp);
+                int end = CommonUtils.GetExpCap(exp);
+                Assert.InRange(exp, start, end - 1);
+                Assert.Equal(level, CommonUtils.ExpToLevel(start));
+                Assert.Equal(level + 1, CommonUtils.ExpToLevel(end));
+                Assert.Equal(level, CommonUtils.ExpToLevel(end - 1));
+            }
+        }
+
+        [Fact]
+        public void ZoneColoursSurviveTheTextureRoundTrip()
+        {
+            var texture = new Texture2D(2, 1);
+            for (int value = 0; value < 256; value++)
+            {
+                string hex = value.ToString("X2") + "80" + (255 - value).ToString("X2");
+                texture.SetPixel(0, 0, CommonUtils.HexToColor(hex));
+                texture.LoadImage(texture.EncodeToPNG());
+                Assert.Equal(CommonUtils.ConvertColorToColor32(CommonUtils.HexToColor(hex)),
+                    CommonUtils.ConvertColorToColor32(texture.GetPixel(0, 0)));
+            }
+        }
+
+        [Fact]
+        public void AchievementStepsAndRewardsFollowTheirIds()
+        {
+            Assert.Equal(10, CommonUtils.GetAchievementSteps(GPGSIds.achievement_youre_gonna_go_far));
+            Assert.Equal(100, CommonUtils.GetAchievementSteps(GPGSIds.achievement_master_of_bullseyes));
+            Assert.Equal(1, CommonUtils.GetAchievementSteps(GPGSIds.achievement_welcome));
+            Assert.True(CommonUtils.GetRewardValue(GPGSIds.achievement_first_win, out int coins, out int dollars));
+            Assert.True(coins > 0 || dollars > 0);
+            Assert.False(CommonUtils.GetRewardValue("unknown", out coins, out dollars));
+            Assert.Equal(0, coins + dollars);
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using Host;
+using Sniper.Entity;
+using Sniper.GameModes;
+using Sniper.Menu;
+using Sniper.Misc;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Sniper.Tests
+{
+    /// <summary>J01 start-up and login; J20's lost connection at the start.</summary>
+    public class StartTests
+    {
+        [Fact]
+        public void FirstStartCountsItsStepsAndGoesIntoTheTutorialThenALaterStartReachesModes()
+        {
+            string data;
+            using (var play = new Play())
+            {
+                data = play.DataPath;
+                var preparation = Play.Find<PreparationWindow>();
+                Assert.True(play.Until(() => SceneManager.GetActiveScene().name == "main"));
+                Assert.Equal("Loading 100%", Wire.Get<Text>(preparation, "_loadintText").text);
+                Assert.Equal(ModeType.Tutorial, MatchInformation.Instance.GameMode.GetModeType());
+                Assert.Equal(3, DataHolder.Player.Energy);
+                Assert.Equal(101, DataHolder.Player.Weapons[0]);
+            }
+            using (var play = new Play(data))
+            {
+                Assert.True(play.Until(() => Play.Find<ModesWindow>().IsShown));
+                Assert.Equal(BaseWindow.WindowType.Modes, MenuManager.CurrentWindow);
+                Assert.Equal("menu", SceneManager.GetActiveScene().name);
+                Assert.Equal(2, PlayerPrefs.GetInt("runs"));
+            }
+        }
+
+        [Fact]
+        public void StartWithoutReachabilityShowsNoConnectionUntilReconnect()
+        {
+            using (var play = new Play())
+            {
+                Game.SetReachable(false);
+                var preparation = Play.Find<PreparationWindow>();
+                Assert.True(play.Until(() => preparation.ShownFragment == PreparationWindow.Fragment.NoConnection));
+                play.Seconds(3);
+                Assert.Equal(PreparationWindow.Fragment.NoConnection, preparation.ShownFragment);
+
+                Game.SetReachable(true);
+                preparation.Reconnect();
+                Assert.True(play.Until(() => SceneManager.GetActiveScene().name == "main"));
+            }
+        }
+    }
+}
