@@ -222,6 +222,7 @@ namespace Sniper.Networking
 						request.Response.OnCompleteWithError = (error) =>
 						{
 							UserID = -1;
+							PlayerPrefs.SetInt("tournamentRegComplete", 0); // the account registered next is not in the tournament yet
 							NetworkingObserver.Dispatch(NetworkingEvent.AuthenticationFailed, RequestType.RegistrationOrAuth, true);
 						};
 						request.Response.OnCompleteNoError = () =>
