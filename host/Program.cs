@@ -66,9 +66,13 @@ namespace Host
                 StandIn.PressKey(KeyCode.Escape);
                 return "ok: Escape";
             }
+            if (words[0] == "opponent")
+            {
+                return Opponent(words);
+            }
             if (words.Length < 2)
             {
-                return "error: say 'Type Method [args]', 'back' or 'quit'";
+                return "error: say 'Type Method [args]', 'opponent ...', 'back' or 'quit'";
             }
             Type type = FindType(words[0]);
             if (type == null)
@@ -115,6 +119,23 @@ namespace Host
             {
                 return "error: " + e.InnerException.GetType().Name + ": " + e.InnerException.Message;
             }
+        }
+
+        /// <summary>
+        /// "opponent NAME WEAPON LEVEL COUNTRY" joins the opponent's device into the local player's room;
+        /// with a ROOM after them, the opponent opens that room (a friend's game) for the local player to join.
+        /// </summary>
+        private static string Opponent(string[] words)
+        {
+            if (words.Length < 5 || !int.TryParse(words[2], out int weapon) || !int.TryParse(words[3], out int level) || !int.TryParse(words[4], out int country))
+            {
+                return "error: say 'opponent NAME WEAPON LEVEL COUNTRY [ROOM]'";
+            }
+            var properties = new ExitGames.Client.Photon.Hashtable { { "weaponID", weapon }, { "level", level }, { "countryID", country } };
+            PhotonPlayer opponent = words.Length > 5
+                ? PhotonStandIn.OpenRoom(words[5], new RoomOptions { IsVisible = false, MaxPlayers = 2 }, words[1], properties)
+                : PhotonStandIn.JoinOpponent(words[1], properties);
+            return opponent == null ? "error: no room to join" : "ok: " + opponent.NickName + " in the room";
         }
 
         private static Type FindType(string name)

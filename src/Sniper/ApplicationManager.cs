@@ -129,8 +129,8 @@ namespace Sniper
         {
             // Both OnJoinedRoom and OnPhotonPlayerConnected may call this, and the bot timer may
             // fire afterwards. Clearing _isConnecting makes the first call win and the others
-            // return here.
-            if (!ApplicationManager._isConnecting)
+            // return here. A friend game takes no bot (the lobby's own bot timer ends here too).
+            if (!ApplicationManager._isConnecting || (AI && _waitingForFriend))
                 return;
             _isConnecting = false;
             _AI = AI;
@@ -241,6 +241,7 @@ namespace Sniper
             if (!ApplicationManager._isConnecting)
             {
                 ApplicationManager._AI = false;
+                _waitingForFriend = false;
                 ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
                 // These properties go on the local Photon player before any room is joined, so the
                 // opponent can read them in GoToMainScene. The avatar is sent as PNG bytes.
@@ -311,6 +312,9 @@ namespace Sniper
                 PhotonNetwork.ConnectUsingSettings(Application.version);
                 return "error";
             }
+            // The mode and the level come first: the weapon sent is the one of the level's aim type.
+            MatchInformation.Instance.GameMode = new MultiplayerMode();
+            MatchInformation.Instance.MultiplayerLevel = LevelManager.Instance.GetMultiplayerLevel(1);
             ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
             hashtable.Add("weaponID", DataHolder.Player.GetActiveWeaponID(MatchInformation.Instance.GameMode.GetAimType()));
             hashtable.Add("level", DataHolder.Player.Level);
@@ -331,8 +335,6 @@ namespace Sniper
             ExitGames.Client.Photon.Hashtable hashtable2 = new ExitGames.Client.Photon.Hashtable();
             hashtable2.Add("level", 1);
             roomOptions.CustomRoomProperties = hashtable2;
-            MatchInformation.Instance.GameMode = new MultiplayerMode();
-            MatchInformation.Instance.MultiplayerLevel = LevelManager.Instance.GetMultiplayerLevel(1);
             bool flag = PhotonNetwork.CreateRoom(text, roomOptions, null);
             // CreateRoom returning true means the request was sent. The lobby window opens and
             // _waitingForFriend keeps the bot timer from ever firing.
@@ -366,6 +368,7 @@ namespace Sniper
             }
             Newtonsoft.Json.Linq.JObject jobject = Newtonsoft.Json.Linq.JObject.Parse(data);
             string roomName = (string)jobject["roomId"];
+            MatchInformation.Instance.GameMode = new MultiplayerMode();
             MatchInformation.Instance.MultiplayerLevel = LevelManager.Instance.GetMultiplayerLevel((int)jobject["level"]);
             ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
             hashtable.Add("weaponID", DataHolder.Player.GetActiveWeaponID(MatchInformation.Instance.GameMode.GetAimType()));
@@ -381,6 +384,19 @@ namespace Sniper
             // when the room holds two players.
             _waitingForFriend = true;
             _isConnecting = true;
+            // The lobby shows the pairing and then loads the match, so the room is joined once it is up.
+            MenuManager.ShowWindow(BaseWindow.WindowType.Lobby, MenuManager.WindowShowMode.HidePrevious, null);
+            Instance.StartCoroutine(Instance.JoinRoomInLobby(roomName));
+        }
+
+        private IEnumerator JoinRoomInLobby(string roomName)
+        {
+            while (MenuManager.CurrentWindow != BaseWindow.WindowType.Lobby)
+            {
+                yield return null;
+            }
+            // One frame more, for the lobby's Start to subscribe to PlayerFound.
+            yield return null;
             PhotonNetwork.JoinRoom(roomName);
         }
 

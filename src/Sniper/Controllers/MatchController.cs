@@ -125,15 +125,16 @@ namespace Sniper.Controllers
                 }
 
                 var playerList = PhotonNetwork.playerList;
+                initiating = playerList.Length < 2; //both players must be in the room and ready
                 foreach (var player in playerList)
                 {
                     var props = player.CustomProperties;
                     if (!props.ContainsKey("IsPlayerReady") || !(bool) props["IsPlayerReady"])
                     {
                         //this detects when player was not yet initialized, so he does not has "IsPlayerReady" tag, and we must not proceed to game
+                        initiating = true;
                         break;
                     }
-                    initiating = false;
                 }
 
                 PlayerIds = new List<int>();

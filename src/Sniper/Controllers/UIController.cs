@@ -209,7 +209,7 @@ namespace Sniper.Controllers
 						enemyInfo = MatchInformation.Instance.Players[0].IsAI ? MatchInformation.Instance.Players[0] : MatchInformation.Instance.Players[1];
 					}
 
-					_enemyPlayerName.text = enemyInfo.Name;
+					_enemyPlayerName.text = MainSceneManager.Online ? enemyInfo.AssosiatedPhotonPlayer.NickName : enemyInfo.Name; //a human opponent's name is its Photon nickname
 					if (DataHolder.Player.Avatar != null)
 					{
 						_localAvatar.sprite = Sprite.Create(DataHolder.Player.Avatar, new Rect(0, 0, DataHolder.Player.Avatar.width, DataHolder.Player.Avatar.height), new Vector2(0.5f, 0.5f));
@@ -299,7 +299,7 @@ namespace Sniper.Controllers
 				int coinCost = _buySecondChanceFor == CurrencyType.coins ? _continueSuperCurrencyPrice * 1000 : 0;
 				int dollarCost = _buySecondChanceFor == CurrencyType.dollars ? _continueSuperCurrencyPrice : 0;
 
-				CommonUtils.ChangePlayerBalance(coinCost, dollarCost, "buy_career_continuation_for_" + _buySecondChanceFor);
+				CommonUtils.ChangePlayerBalance(-coinCost, -dollarCost, "buy_career_continuation_for_" + _buySecondChanceFor);
 			}
 		
 			ContinueCareerGame();

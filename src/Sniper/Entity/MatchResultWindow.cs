@@ -582,7 +582,7 @@ namespace Sniper.Entity {
 			int newExpValue = oldExp + add;
 			BarFiller _workingExpFiller = MatchInformation.Instance.GameMode.GetModeType() == ModeType.Multiplayer ? _expSlider : _careerExpSlider;
 			while(add > 0) {
-				if (add > 10) {
+				if (add > 10 && _workingExpFiller.MaxValue - _workingExpFiller.Value >= 10f) { // a step of 10 never passes the bar's end, so the level up below is seen
 					_workingExpFiller.Value += 10f;
 					add -= 10;
 				}

@@ -30,7 +30,7 @@ namespace Sniper.Menu {
 		private bool _energyAvailable { get { return _nextEnergyTick == 0 ? true : (DateTime.Now.Ticks >= _nextEnergyTick); } }
 		private long _nextEnergyTick {
 			get {
-				var stringTicks = PlayerPrefs.GetString("nextEnergyTick", DateTime.Now.Ticks.ToString());
+				var stringTicks = PlayerPrefs.GetString("nextEnergyTick", "0"); //no tick yet: the first free energy is ready
 				return Int64.Parse(stringTicks);
 			}
 			set {

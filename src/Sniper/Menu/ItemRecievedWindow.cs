@@ -74,6 +74,7 @@ namespace Sniper.Menu
                     Menu.CustomUI.CurrencyType type = (Menu.CustomUI.CurrencyType)moneyArgs[0];
                     int value = (int)moneyArgs[1];
 
+                    _countsForTournament = false;
                     if (moneyArgs.Length > 3 && moneyArgs[3] is bool)
                     {
                         _countsForTournament = (bool)moneyArgs[3];

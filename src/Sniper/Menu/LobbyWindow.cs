@@ -115,7 +115,7 @@ namespace Sniper.Menu
 			_enemyBox.transform.position = new Vector3(enemyBoxPos.x + 1500f, enemyBoxPos.y);
 			SoundManager.PlaySound(SoundManager.Sounds.Woosh);
 			LeanTween.moveX(_localBox, localBoxPos.x, 0.5f);
-			LeanTween.moveX(_enemyBox, enemyBoxPos.x, 0.5f).setOnComplete(() => { ApplicationManager.Connect(false); });
+			LeanTween.moveX(_enemyBox, enemyBoxPos.x, 0.5f).setOnComplete(() => { if (!_playerFound) ApplicationManager.Connect(false); }); //a friend who joined meanwhile needs no new search
 
 		}
 

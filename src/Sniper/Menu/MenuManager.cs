@@ -255,6 +255,7 @@ namespace Sniper.Menu
             }
             yield return new WaitForSeconds(0.1f);
             window.Show(args);
+            _instance._backgroundChanger.SetBackgroundIfNotTheSame(window.GetBackgroundFileName());
             _instance.ControlCrossScreenPanel(window);
 
             _instance._openedWindows.Add(window);
@@ -474,8 +475,8 @@ namespace Sniper.Menu
 
             if (SceneManager.GetActiveScene().name == "menu")
             {
-                ChangeNubmerValueInTextOverTime(_instance._balanceButton.GetComponentInChildren<Text>(), DataHolder.Player.Currency);
-                ChangeNubmerValueInTextOverTime(_instance._superBalanceButton.GetComponentInChildren<Text>(), DataHolder.Player.SuperCurrency);
+                ChangeNubmerValueInTextOverTime(_instance._balanceButton.GetComponentInChildren<Text>(true), DataHolder.Player.Currency);
+                ChangeNubmerValueInTextOverTime(_instance._superBalanceButton.GetComponentInChildren<Text>(true), DataHolder.Player.SuperCurrency);
 
                 _instance.UpdateExp();
 
@@ -606,6 +607,7 @@ namespace Sniper.Menu
                 }
                 _instance.ControlCrossScreenPanel(t);
                 t.Show();
+                _instance._backgroundChanger.SetBackgroundIfNotTheSame(t.GetBackgroundFileName());
             }
         }
 

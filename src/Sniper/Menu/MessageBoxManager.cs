@@ -76,6 +76,10 @@ namespace Sniper.Menu
 			_instance._blocker.SetActive(true);
 			_instance._infoMessageBox.Closeable = closeable;
 			_instance._infoMessageBox.Show(header, message, format, onPositive, onNegative);
+			if (!_instance._openedMessageBoxes.Contains(_instance._infoMessageBox))
+			{
+				_instance._openedMessageBoxes.Add(_instance._infoMessageBox);
+			}
 		}
 		public void Show(int choice)
 		{

@@ -82,13 +82,14 @@ namespace Sniper.Menu
 
 		void ShowLevels()
 		{
+			bool otherAim = _scrollRect.content != _modeLevelContainers[(int) _chosenAim].GetComponent<RectTransform>();
 			_scrollRect.content = _modeLevelContainers[(int) _chosenAim].GetComponent<RectTransform>();
-			_scrollRect.Init();
 
 			for(int i = 0; i < _modeLevelContainers.Length; i++)
 			{
 				_modeLevelContainers[i].SetActive(i == (int) _chosenAim);
 			}
+			_scrollRect.Init(reset: otherAim); //after the chosen container is active, so that its levels are found; another aim type's list starts at its first level
 		}
 
         void Connect()

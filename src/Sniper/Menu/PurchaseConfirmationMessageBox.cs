@@ -115,6 +115,7 @@ namespace Sniper.Menu
 
 		public void Buy()
 		{
+			Close();
 			int coins = (int)this._contextItem.GetCurrency() == (int)CustomUI.CurrencyType.coins ? (int)this._contextItem.GetPrice() : 0;
 			int dollars = this._contextItem.GetCurrency() == CustomUI.CurrencyType.dollars ? (int)this._contextItem.GetPrice() : 0;
 

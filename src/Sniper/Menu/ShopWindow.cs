@@ -26,6 +26,7 @@ namespace Sniper.Menu
 			if(args == null) args = ShopTab.Currency;
 
 			ShopTab tab = (ShopTab) args;
+			ShowTab((int)tab);
 
 			base.OnShown(args);
 		}

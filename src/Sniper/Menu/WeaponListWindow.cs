@@ -159,7 +159,6 @@ namespace Sniper.Menu
         {
             _openedArsenal = (AimType)choice;
             _scrollList.content = _weaponListContainers[choice].GetComponent<RectTransform>();
-            _scrollList.Init(reset: true);
 
             for (int i = 0; i < _aimTypeButtons.Length; i++)
             {
@@ -170,6 +169,7 @@ namespace Sniper.Menu
 
                 _weaponListContainers[i].SetActive(i == choice);
             }
+            _scrollList.Init(reset: true); //after the chosen container is active, so that its items are found
 
             FindCurrentItem(_openedArsenal);
         }

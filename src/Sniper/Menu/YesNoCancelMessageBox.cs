@@ -131,6 +131,7 @@ namespace Sniper.Menu
             {
                 _positiveAction();
             }
+            Close();
         }
 
         public void OnNegative()
@@ -141,6 +142,7 @@ namespace Sniper.Menu
             {
                 _negativeAction();
             }
+            Close();
         }
     }
 

@@ -49,7 +49,7 @@ namespace Sniper.Misc
             {
                 Name = name;
                 Message = message;
-                TimeLeft = timeLeft;
+                _timeLeft = timeLeft;
                 RewardType = rewardType;
                 Reward = reward;
                 Goal = goal;
@@ -57,7 +57,10 @@ namespace Sniper.Misc
 
             public string Name { get; private set; }
             public string Message { get; private set; }
-            public long TimeLeft { get; private set; }
+            private readonly long _timeLeft;
+            private readonly float _receivedAt = Time.realtimeSinceStartup;
+            // Seconds left now: the server's count at arrival, counting down since (the Modes window's timer follows it).
+            public long TimeLeft { get { return _timeLeft - (long)(Time.realtimeSinceStartup - _receivedAt); } }
             public int RewardType { get; private set; }
             public int Reward { get; private set; }
             public QuestGoal Goal { get; private set; }

@@ -167,7 +167,7 @@ namespace Sniper.Misc
             {
 
             }
-            if (_loginCallback != null)
+            if (_loginCallback != null && !FB.IsLoggedIn) // a login that worked answers once its user info is in (GetUserInfoCallback)
             {
                 _loginCallback(IsLoggedIn);
             }
@@ -176,8 +176,8 @@ namespace Sniper.Misc
         {
             if (FB.IsLoggedIn)
             {
+                FB.API("me/friends", HttpMethod.GET, GetFriendsCallback); // the friends table is in before the login's callback (GetUserInfoCallback) opens it
                 FB.API("/me?fields=picture,name", HttpMethod.GET, GetUserInfoCallback);
-                FB.API("me/friends", HttpMethod.GET, GetFriendsCallback);
                 FB.GetAppLink(ApplinkCallback);
             }
         }
@@ -258,6 +258,7 @@ namespace Sniper.Misc
             if (_loginCallback != null)
             {
                 _loginCallback(IsLoggedIn);
+                _loginCallback = null; // once per login: later player updates refresh the user info without it
             }
         }
         #region Init \ On Hide

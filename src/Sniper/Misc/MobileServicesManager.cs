@@ -60,6 +60,7 @@ namespace Sniper.Misc
         [Header("порядок должен соответствовать enum'у Achievements")]
         string[] _ids;
         private AchievementView[] _bufferedAchievementViews;
+        private static bool _earlierUnlocksMarked; // the first run's first load: what the account unlocked before this install pays nothing
         #region Init\Life Circle
 
         void Start()
@@ -100,7 +101,7 @@ namespace Sniper.Misc
                 if (achievements.Length > i)
                 {
                     GooglePlayGames.BasicApi.Achievement achievement = PlayGamesPlatform.Instance.GetAchievement(achievements[i].id);
-                    if (PreparationWindow.RunNubmer == 0)
+                    if (PreparationWindow.RunNubmer == 0 && !_earlierUnlocksMarked)
                     {
                         if (achievement.IsUnlocked)
                         {
@@ -111,6 +112,7 @@ namespace Sniper.Misc
                     StartCoroutine(InitAchievementOnWwwComplete(achievement, achievements[i].completed, _bufferedAchievementViews[i]));
                 }
             }
+            _earlierUnlocksMarked = true;
         }
 
         private IEnumerator InitAchievementOnWwwComplete(GooglePlayGames.BasicApi.Achievement achievement, bool isComplete, AchievementView achievementView)
@@ -357,15 +359,15 @@ namespace Sniper.Misc
             {
                 case CurrencyType.coins:
                     if (value > 0)
-                        achievementID = "YOUR_COINS_EARNED_EVENT_ID";
+                        achievementID = GPGSIds.event_coins_recieved;
                     else
-                        achievementID = "YOUR_COINS_SPENT_EVENT_ID";
+                        achievementID = GPGSIds.event_coins_spent;
                     break;
                 case CurrencyType.dollars:
                     if (value > 0)
-                        achievementID = "YOUR_DOLLARS_EARNED_EVENT_ID";
+                        achievementID = GPGSIds.event_cash_recieved;
                     else
-                        achievementID = "YOUR_DOLLARS_SPENT_EVENT_ID";
+                        achievementID = GPGSIds.event_cash_spent;
                     break;
             }
 

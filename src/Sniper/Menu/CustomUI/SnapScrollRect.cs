@@ -63,6 +63,9 @@ namespace Sniper.Menu.CustomUI {
 		public void Init(Action onComplete = null, bool reset = false) {
 			_onInitComplete = onComplete;
 			_isScrollProcessed = false;
+			if ( reset ) {
+				_selectedElementID = 0;
+			}
 			
 			StopAllCoroutines();
 			if ( UpdateRate == 0 ) {
