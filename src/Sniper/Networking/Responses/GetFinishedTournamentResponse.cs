@@ -11,27 +11,30 @@ namespace Sniper.Networking.Responses
 	/// </summary>
 	public class GetFinishedTournamentResponse : BaseResponse
 	{
+		protected virtual string Title { get { return "Tournament"; } }
+
+		protected virtual string RewardReceivedKey { get { return Globals.FinishedTournamentRewardReceived; } }
+
 		public override void HandleData(JObject jObject)
 		{
 			if(RequestManager.Offline)
 			{
 				return;
 			}
-			long dateStart = (long)jObject["dateStart"];
 			long dateEnd = (long)jObject["dateEnd"];
 			int playersCount = (int)jObject["playerCount"];
 			int playerPosition = (int)jObject["playerPosition"];
 			JArray reward = (JArray)jObject["reward"];
 			int money = (int)reward[0]["currency"];
 
-			if(PlayerPrefs.GetInt(Globals.FinishedTournamentRewardReceived, -1) != (int)dateEnd)
+			if(PlayerPrefs.GetInt(RewardReceivedKey, -1) != (int)dateEnd)
 			{
 				System.Action forseDispatch = () =>
 				{
-					PlayerPrefs.SetInt(Globals.FinishedTournamentRewardReceived, (int)dateEnd);
+					PlayerPrefs.SetInt(RewardReceivedKey, (int)dateEnd);
 				};
 
-				MessageBoxManager.Show(BaseMessageBox.MessageBoxType.TournamentEnd, new object[]{ "Tournament", playerPosition, playersCount, money, forseDispatch });
+				MessageBoxManager.Show(BaseMessageBox.MessageBoxType.TournamentEnd, new object[]{ Title, playerPosition, playersCount, money, forseDispatch });
 			}
 		}
 	}
