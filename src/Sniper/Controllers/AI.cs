@@ -155,6 +155,9 @@ namespace Sniper.Controllers
             _shootTimerStartDistance = (Difficulty >= 1f ? Difficulty : 0.5f)*WeaponController.Compensation;
             _timerEndShotDelta = UnityEngine.Random.Range(1.4f - Difficulty, 2f);
             _noShootTimer = 0f;
+            //the pointer starts at the stick's rest position (not at 0, which drags the stick away at the first move)
+            _pointerCoordX = _initJoystickPos.x;
+            _pointerCoordY = _initJoystickPos.y;
 
             _step = 0.005f;
             ResetCurve();
