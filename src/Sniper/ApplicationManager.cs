@@ -295,6 +295,7 @@ namespace Sniper
         {
             DataHolder.Player.Energy--;
             MatchInformation.Instance.SingleplayerTask = careerTask;
+            MatchInformation.Instance.MultiplayerLevel = null; //else the scene and the results take a played level's background and sound
             MatchInformation.Instance.GameMode = new CareerMode();
             MatchInformation.Instance.Players = new PlayerInfo[1];
             MatchInformation.Instance.Players[0] = new PlayerInfo(PhotonNetwork.player, false, DataHolder.Player.GetActiveWeaponID(MatchInformation.Instance.SingleplayerTask.UsedAimType), DataHolder.Player.Level);

@@ -219,7 +219,6 @@ namespace Sniper.Tests
         }
 
         /// <summary>Turns Camera.main so that the shot lands at (u, v) of the target (0..1 from its bottom-left corner), then taps Shoot.</summary>
-        internal static void ShootAtDbg(float u, float v) { ShootAt(u, v); }
         private static void ShootAt(float u, float v)
         {
             Transform target = TargetController.TargetGO.transform;

@@ -211,7 +211,7 @@ namespace Sniper.Controllers
                 return;
             }
 
-            if ((MatchInformation.Instance.SingleplayerTask is ITimeContaining) 
+            if (_mode.IsSingleplayerTask && (MatchInformation.Instance.SingleplayerTask is ITimeContaining) //the last career task stays set in other modes
                 && (MatchInformation.Instance.Players[0].CurrentScore >= MatchInformation.Instance.SingleplayerTask.Goals[2]))
             {
                 _backgroundMusicSource.Stop();
