@@ -875,8 +875,8 @@ namespace Host
         private static QuestInfoMessageBox BuildQuestInfo(Transform parent)
         {
             var box = Box<QuestInfoMessageBox>(parent, "Quest info", true);
+            QuestItem main = QuestItemOf(box, "DailyQuest");     // first: a typed "QuestItem ClaimReward" taps the daily quest's claim button
             QuestItem facebook = QuestItemOf(box, "FacebookQuest");
-            QuestItem main = QuestItemOf(box, "DailyQuest");
             Wire.Set(box, "_facebookQuestItem", facebook);
             Wire.Set(box, "_mainQuestItem", main);
             Wire.Set(box, "_animated", new[] { facebook.gameObject, main.gameObject });
