@@ -1,6 +1,7 @@
 // The start: plays Unity's part for the game: the frame loop, and typed lines standing for taps.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -12,6 +13,9 @@ namespace Host
 {
     public static class Program
     {
+        /// <summary>Where each component a pointer event went to rested before the first one, by its instance id.</summary>
+        private static readonly Dictionary<int, Vector3> Rests = new Dictionary<int, Vector3>();
+
         public static int Main(string[] args)
         {
             var lines = new BlockingCollection<string>();
@@ -51,8 +55,9 @@ namespace Host
 
         /// <summary>
         /// Carries out one typed line: "back" presses Escape; "Type Member [args]" calls a public method of the live
-        /// component of that type (as a tap on the button wired to it would) or reads a public field or property.
-        /// Returns what came back, or why it could not be done.
+        /// component of that type (as a tap on the button wired to it would; only one on an active object) or reads a
+        /// public field or property (a static one of any type too). "Type#N" takes the Nth live component on an active
+        /// object, "Type@NAME" the one whose object is named NAME. Returns what came back, or why it could not be done.
         /// </summary>
         public static string Execute(string line)
         {
@@ -74,7 +79,8 @@ namespace Host
             {
                 return "error: say 'Type Method [args]', 'opponent ...', 'back' or 'quit'";
             }
-            Type type = FindType(words[0]);
+            int mark = words[0].IndexOfAny(new[] { '#', '@' });
+            Type type = FindType(mark < 0 ? words[0] : words[0].Substring(0, mark));
             if (type == null)
             {
                 return "error: no component type " + words[0];
@@ -89,13 +95,21 @@ namespace Host
             }
             bool isStatic = methods.Length > 0 ? methods.All(m => m.IsStatic)
                 : member is PropertyInfo property ? property.GetGetMethod().IsStatic : ((FieldInfo)member).IsStatic;
-            object target = null;
+            if (!typeof(Component).IsAssignableFrom(type) && (member == null || !isStatic))
+            {
+                return "error: no component type " + type.Name + " (only its static fields and properties can be read)";
+            }
+            Component target = null;
             if (!isStatic)
             {
-                target = Wire.FindAny(type);
+                target = Pick(type, mark < 0 ? "" : words[0].Substring(mark));
                 if (target == null)
                 {
-                    return "error: no live " + type.Name;
+                    return "error: no live " + words[0];
+                }
+                if (member == null && !target.gameObject.activeInHierarchy)
+                {
+                    return "error: " + Show(target) + " is not shown";
                 }
             }
             try
@@ -107,7 +121,7 @@ namespace Host
                 foreach (MethodInfo method in methods)
                 {
                     object[] values;
-                    if (TryConvert(method.GetParameters(), args, target as Component, out values))
+                    if (TryConvert(method.GetParameters(), args, target, out values))
                     {
                         object result = method.Invoke(method.IsStatic ? null : target, values);
                         return method.ReturnType == typeof(void) ? "ok" : "= " + Show(result);
@@ -138,22 +152,28 @@ namespace Host
             return opponent == null ? "error: no room to join" : "ok: " + opponent.NickName + " in the room";
         }
 
+        /// <summary>The type of the game or the stand-ins so named, a component type first.</summary>
         private static Type FindType(string name)
         {
-            foreach (Assembly assembly in new[] { typeof(Sniper.ApplicationManager).Assembly, typeof(StandIn).Assembly })
+            return new[] { typeof(Sniper.ApplicationManager).Assembly, typeof(StandIn).Assembly }.SelectMany(assembly => assembly.GetTypes())
+                .Where(t => t.Name == name || t.FullName == name).OrderBy(t => !typeof(Component).IsAssignableFrom(t)).FirstOrDefault();
+        }
+
+        /// <summary>"#N": the Nth live component on an active object; "@NAME": the live one whose object is so named; "": one on an active object first.</summary>
+        private static Component Pick(Type type, string which)
+        {
+            IEnumerable<Component> live = Wire.FindAll(type);
+            if (which.StartsWith("#"))
             {
-                Type type = assembly.GetTypes().FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
-                if (type != null)
-                {
-                    return type;
-                }
+                int.TryParse(which.Substring(1), out int n);
+                return live.Where(c => c.gameObject.activeInHierarchy).ElementAtOrDefault(n - 1);
             }
-            return null;
+            return which.StartsWith("@") ? live.FirstOrDefault(c => c.name == which.Substring(1)) : live.FirstOrDefault();
         }
 
         /// <summary>
         /// Converts the typed words to the method's parameters; a pointer event takes two numbers, the pointer's offset
-        /// from the tapped component's position. False when the words do not fit.
+        /// from the tapped component's rest position; an enum a defined value. False when the words do not fit.
         /// </summary>
         private static bool TryConvert(ParameterInfo[] parameters, string[] args, Component target, out object[] values)
         {
@@ -176,13 +196,21 @@ namespace Host
                 {
                     if (type == typeof(PointerEventData) && next < args.Length)
                     {
-                        Vector3 origin = target != null ? target.transform.position : Vector3.zero;
+                        Vector3 origin = Vector3.zero;
+                        if (target != null && !Rests.TryGetValue(target.GetInstanceID(), out origin))
+                        {
+                            origin = Rests[target.GetInstanceID()] = target.transform.position;
+                        }
                         var offset = new Vector3(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(args[next++], CultureInfo.InvariantCulture), 0f);
                         values[i] = new PointerEventData(EventSystem.current) { position = origin + offset };
                     }
                     else if (type.IsEnum)
                     {
                         values[i] = Enum.Parse(type, arg, true);
+                        if (!Enum.IsDefined(type, values[i]))
+                        {
+                            return false;
+                        }
                     }
                     else if (type == typeof(string) || type == typeof(object))
                     {
@@ -210,6 +238,18 @@ namespace Host
             if (value == null)
             {
                 return "null";
+            }
+            if (value is Transform transform)
+            {
+                return transform.name + " (" + value.GetType().Name + ") at " + transform.position + ", angles " + transform.eulerAngles;
+            }
+            if (value is Material material)
+            {
+                return material.name + " (Material, render queue " + material.renderQueue + ")";
+            }
+            if (value is Array array)
+            {
+                return "[" + string.Join(", ", array.Cast<object>().Select(Show)) + "]";
             }
             if (value is UnityEngine.Object unityObject)
             {

@@ -3,6 +3,8 @@ namespace UnityEngine
 {
     public static class Time
     {
+        private static readonly System.Diagnostics.Stopwatch s_WallClock = System.Diagnostics.Stopwatch.StartNew();
+
         /// <summary>Game seconds since the start (scaled).</summary>
         public static float time
         {
@@ -20,10 +22,10 @@ namespace UnityEngine
             get { return Engine.UnscaledDeltaTime; }
         }
 
-        /// <summary>Advances by StandIn.FrameStep every frame, whatever the time scale.</summary>
+        /// <summary>Advances by StandIn.FrameStep every frame, whatever the time scale; the wall clock's seconds while StandIn.PaceToWallClock is on.</summary>
         public static float realtimeSinceStartup
         {
-            get { return Engine.RealTime; }
+            get { return StandIn.PaceToWallClock ? (float)s_WallClock.Elapsed.TotalSeconds : Engine.RealTime; }
         }
 
         public static float timeScale

@@ -253,8 +253,11 @@ namespace Sniper.Tests
                 data = first.DataPath;
             }
             var play = new Play(data);
-            Assert.True(play.Until(() => Play.Find<ModesWindow>() != null && Play.Find<ModesWindow>().IsShown));
-            play.Seconds(3);
+            Assert.True(play.Until(() => Play.Find<WheelWindow>().IsShown));   // the wheel opens over Modes while a free spin is ready
+            play.Seconds(1);
+            Assert.Equal("ok: Escape", Program.Execute("back"));
+            Assert.True(play.Until(() => Play.Find<ModesWindow>().IsShown));
+            play.Seconds(1);
             return play;
         }
 

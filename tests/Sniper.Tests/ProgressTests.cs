@@ -201,9 +201,8 @@ namespace Sniper.Tests
                 play.Seconds(2);
                 Assert.Equal("Sniper42", Text(box, "_nickname"));
 
-                box.EditCountry();
-                Wire.Get<Transform>(box, "_countryButtonsContainer").GetComponentsInChildren<CountryItem>()
-                    .Single(country => Text(country, "_name") == "Ukraine").ChangeCountry();
+                Assert.Equal("ok", Program.Execute("UserInfoMessageBox EditCountry"));
+                Assert.Equal("ok", Program.Execute("CountryItem#2 ChangeCountry"));     // the list's second country
                 Assert.True(play.Until(() => DataHolder.CountryRating != null && DataHolder.CountryRating.Country == 24));
                 Assert.Equal("24", Wire.Get<Image>(Play.Find<MenuManager>(), "_countryIcon").sprite.texture.name);
                 Assert.Equal("Ukraine", Text(box, "_countryName"));

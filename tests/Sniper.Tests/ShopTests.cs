@@ -59,7 +59,7 @@ namespace Sniper.Tests
                 Assert.True(Wire.Get<GameObject[]>(Play.Find<ShopWindow>(), "_itemContainers")[1].activeSelf);
                 Assert.Equal(1000, player.Currency);
 
-                Tap("ModesWindow GiveMoney 5000");
+                Play.Find<ModesWindow>().GiveMoney(5000);   // a developer's button on the Modes window, hidden here
                 Tap("MenuManager Show 5");
                 Assert.True(play.Until(() => Shown(WindowType.WeaponList)));
                 SwipeToSecond(play, arsenal);
@@ -188,6 +188,8 @@ namespace Sniper.Tests
             using (var play = AtWheel())
             {
                 var box = Wire.FindAny<RewardCenterMessageBox>();
+                Tap("back");    // closes the wheel over the Modes window
+                Assert.True(play.Until(() => Shown(WindowType.Modes)));
                 Tap("ModesWindow ShowRewardCenter");
                 SetTime("moneyDateTicks", DateTime.Now.AddMinutes(1));
                 Tap("RewardCenterMessageBox GetFreeMoney");
@@ -210,6 +212,8 @@ namespace Sniper.Tests
             using (var play = AtWheel())
             {
                 var player = DataHolder.Player;
+                Tap("back");
+                Assert.True(play.Until(() => Shown(WindowType.Modes)));
                 Tap("ModesWindow OnCareerButton");
                 Assert.True(play.Until(() => Shown(WindowType.Career)));
                 Tap("CareerWindow GetEnergyIfAvailable"); // the first is ready
