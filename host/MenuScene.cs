@@ -1050,6 +1050,7 @@ namespace Host
             app.AddComponent<ConnectionChecker>();
             MobileServicesManager services = app.AddComponent<MobileServicesManager>();
             Wire.Set(services, "_ids", AchievementIds.ToArray());
+            GooglePlayGames.PlayGamesStandIn.AchievementIds = AchievementIds.ToArray();
             app.AddComponent<FacebookManager>();
             app.AddComponent<Purchaser>();
             AdsProvider ads = app.AddComponent<AdsProvider>();

@@ -51,7 +51,7 @@ namespace GooglePlayGames
     /// Google Play Games for one local user (id from SNIPER_GPGS_ID, default "g01000000000000000001";
     /// name from SNIPER_GPGS_NAME, default "Local Player"). Sign-in succeeds on a later frame.
     /// Achievements the game unlocks are kept in memory: GetAchievement reports any id (locked
-    /// until unlocked), LoadAchievements reports the unlocked ones.
+    /// until unlocked), LoadAchievements each of the game's (PlayGamesStandIn.AchievementIds).
     /// </summary>
     public class PlayGamesPlatform
     {
@@ -116,16 +116,16 @@ namespace GooglePlayGames
             });
         }
 
-        /// <summary>The unlocked achievements, on a later frame; null while signed out.</summary>
+        /// <summary>The game's achievements, locked or unlocked, on a later frame; null while signed out.</summary>
         public void LoadAchievements(Action<IAchievement[]> callback)
         {
             IAchievement[] loaded = null;
             if (_authenticated)
             {
                 List<IAchievement> list = new List<IAchievement>();
-                foreach (Achievement achievement in _unlocked.Values)
+                foreach (string id in PlayGamesStandIn.AchievementIds)
                 {
-                    list.Add(new LoadedAchievement(achievement));
+                    list.Add(new LoadedAchievement(GetAchievement(id)));
                 }
                 loaded = list.ToArray();
             }
@@ -248,6 +248,9 @@ namespace GooglePlayGames
     /// <summary>The host's and the tests' handle on the Google Play Games stand-in.</summary>
     public static class PlayGamesStandIn
     {
+        /// <summary>The achievement ids the game defines on the console (the host sets them); LoadAchievements lists these.</summary>
+        public static string[] AchievementIds = new string[0];
+
         /// <summary>Back to the start: signed out, no achievements.</summary>
         public static void Reset()
         {

@@ -42,7 +42,8 @@ public static class PhotonStandIn
 
     /// <summary>
     /// The opponent's device creates a room and waits in it as its master client, for the local
-    /// player's JoinRoom or JoinRandomRoom. Gives the opponent, or null when the name is taken.
+    /// player's JoinRoom or JoinRandomRoom; it sends no match events, so it hands the master client
+    /// over to the local player that joins. Gives the opponent, or null when the name is taken.
     /// </summary>
     public static PhotonPlayer OpenRoom(string roomName, RoomOptions options, string nickName, Hashtable properties)
     {

@@ -30,7 +30,7 @@ public class Room
 
     public Hashtable CustomProperties { get; private set; }
 
-    /// <summary>The actor number of the master client: the creator, then the lowest actor left.</summary>
+    /// <summary>The actor number of the master client: the creator, or the local player once it joins, then the lowest actor left.</summary>
     public int MasterClientId { get; private set; }
 
     public bool SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
@@ -53,12 +53,12 @@ public class Room
         get { return IsOpen && (MaxPlayers == 0 || Players.Count < MaxPlayers); }
     }
 
-    /// <summary>Takes the player in with the next actor number; the first one in is the master client.</summary>
+    /// <summary>Takes the player in with the next actor number; the first one in is the master client, then the local player.</summary>
     internal void Add(PhotonPlayer player)
     {
         player.ID = _nextActorId++;
         Players.Add(player);
-        if (Players.Count == 1)
+        if (Players.Count == 1 || player.IsLocal)
         {
             MasterClientId = player.ID;
         }

@@ -132,7 +132,7 @@ namespace Sniper.Tests
         }
 
         [Fact]
-        public void FriendsChallengeJoinsTheRoomByItsIdWithTheLevelItNames()
+        public void FriendsChallengeJoinsTheRoomByItsIdWithTheLevelItNamesAndPlaysItToTheResults()
         {
             using (var play = ToModes())
             {
@@ -142,11 +142,15 @@ namespace Sniper.Tests
 
                 Assert.True(play.Until(() => PhotonNetwork.inRoom, 5f));
                 Assert.Equal("200000000000002", PhotonNetwork.room.Name);
-                Assert.Equal(friend.ID, PhotonNetwork.room.MasterClientId);
+                Assert.Equal(PhotonNetwork.player.ID, PhotonNetwork.room.MasterClientId);     // the friend's device hands the master client over
                 Assert.Equal(ModeType.Multiplayer, MatchInformation.Instance.GameMode.GetModeType());
                 Assert.Equal(1, MatchInformation.Instance.MultiplayerLevel.ID);
                 Assert.True(play.Until(() => SceneManager.GetActiveScene().name == "main", 20f));
                 Assert.Contains(MatchInformation.Instance.Players, p => p.AssosiatedPhotonPlayer == friend && p.WeaponID == 102);
+
+                int coins = DataHolder.Player.Currency;
+                PlayMoves(play, () => ShootAt(0.5f, 0.5f));
+                Assert.True(play.Until(() => DataHolder.Player.Currency == coins + 2 * MatchInformation.Instance.MultiplayerLevel.Fee, 20f));
             }
         }
 

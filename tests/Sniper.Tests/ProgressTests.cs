@@ -242,7 +242,7 @@ namespace Sniper.Tests
         }
 
         [Fact]
-        public void TutorialAchievementIsPaidAtTheNextResultsAndMatchesStepTheOthers()
+        public void AMatchsAchievementIsPaidAtItsOwnResultsTheTutorialsAtTheNextAndMatchesStepTheOthers()
         {
             using (var play = new Play())
             {
@@ -252,16 +252,15 @@ namespace Sniper.Tests
                     return Play.Find<CareerLevelInfoMessageBox>() != null && Play.Find<CareerLevelInfoMessageBox>().IsShown;
                 }, 120f));
                 Assert.True(MobileServicesManager.Instance.IsAchievementUnlocked(GPGSIds.achievement_welcome));
-                int coins = DataHolder.Player.Currency;
-                PlayCareer(play, 1);
-                Assert.Equal(coins + 300 + 100, DataHolder.Player.Currency);     // three stars, then the achievement
-                Assert.Equal(1, PlayerPrefs.GetInt(GPGSIds.achievement_welcome));
-                Assert.Equal(50, Steps(GPGSIds.achievement_beginner));
-                Assert.Equal(5, Steps(GPGSIds.achievement_sharpshooter));
-                MobileServicesManager.Instance.ProgressAchievement(Achievement.Earn200, 149);
+                MobileServicesManager.Instance.ProgressAchievement(Achievement.Earn200, 150);
                 Assert.False(MobileServicesManager.Instance.IsAchievementUnlocked(GPGSIds.achievement_beginner));
-                MobileServicesManager.Instance.ProgressAchievement(Achievement.Earn200, 1);     // its 200 points are in
+                int coins = DataHolder.Player.Currency;
+                PlayCareer(play, 1);     // its 50 points put the 200 in
                 Assert.True(MobileServicesManager.Instance.IsAchievementUnlocked(GPGSIds.achievement_beginner));
+                Assert.Equal(coins + 300 + 100 + 100, DataHolder.Player.Currency);     // three stars, then both achievements
+                Assert.Equal(1, PlayerPrefs.GetInt(GPGSIds.achievement_welcome));
+                Assert.Equal(1, PlayerPrefs.GetInt(GPGSIds.achievement_beginner));
+                Assert.Equal(5, Steps(GPGSIds.achievement_sharpshooter));
             }
         }
 
