@@ -25,9 +25,9 @@ namespace Host
 
         /// <summary>
         /// Starts the game as a new launch would: fresh game state, the settings, the server stand-in (or the running one
-        /// that env SNIPER_SERVER names as 127.0.0.1:port), the scenes, then scene 0.
+        /// that env SNIPER_SERVER names as 127.0.0.1:port), the scenes, then the scene named ("menu", scene 0, unless told).
         /// </summary>
-        public static void Start(string dataPath = null)
+        public static void Start(string dataPath = null, string scene = "menu")
         {
             if (dataPath != null)
             {
@@ -54,7 +54,8 @@ namespace Host
 
             StandIn.RegisterScene(0, "menu", MenuScene.Build);
             StandIn.RegisterScene(1, "main", MainScene.Build);
-            SceneManager.LoadScene(0);
+            StandIn.RegisterScene(2, "test", TestScene.Build);
+            SceneManager.LoadScene(scene);
         }
 
         /// <summary>Maps (or unmaps) the server's and the reachability check's host names to the server stand-in.</summary>

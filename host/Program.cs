@@ -31,7 +31,7 @@ namespace Host
             reader.IsBackground = true;
             reader.Start();
 
-            Game.Start();
+            Game.Start(null, args.Length > 0 ? args[0] : "menu");
             Console.WriteLine("host: game server stand-in at " + Game.ServerAddress + ", data in " + StandIn.DataPath);
             StandIn.PaceToWallClock = true;
             bool quit = false;

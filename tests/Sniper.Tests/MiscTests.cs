@@ -98,47 +98,45 @@ namespace Sniper.Tests
         }
 
         [Fact]
-        public void LtTestMovesACubePerCurveWithItsEaseLabelledAndLogsTheXorLines()
+        public void TheTestSceneMovesACubePerCurveWithItsEaseLabelledAndLogsTheXorLines()
         {
-            using (var play = StartAtModes())
+            TextWriter console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try
             {
-                TextWriter console = Console.Out;
-                var log = new StringWriter();
-                Console.SetOut(log);
-                List<GameObject> cubes;
-                try
+                using (var play = new Play(null, "test"))
                 {
-                    var test = new GameObject("LTtest").AddComponent<LTtest>();
-                    test.Curves = new[] { LeanTweenType.linear, LeanTweenType.easeInQuad, LeanTweenType.easeOutQuad };
                     play.Seconds(0.5f);
-                    cubes = Wire.Get<List<GameObject>>(test, "_animatedObjs");
+                    var cubes = Wire.Get<List<GameObject>>(Play.Find<LTtest>(), "_animatedObjs");
+                    Assert.Equal(new[] { 5f, 10f, 15f }, cubes.Select(cube => cube.transform.position.x));
+                    Assert.Equal(new[] { "linear", "easeInQuad", "easeOutQuad" }, cubes.Select(cube => cube.GetComponentInChildren<TextMesh>().text));
+                    float[] halfway = { 5f, 2.5f, 7.5f };
+                    for (int i = 0; i < cubes.Count; i++)
+                    {
+                        Assert.InRange(cubes[i].transform.position.z, halfway[i] - 0.5f, halfway[i] + 0.5f);
+                    }
+                    play.Seconds(0.75f);   // the clamp loop starts again from 0
+                    Assert.InRange(cubes[0].transform.position.z, 2f, 3f);
                 }
-                finally
-                {
-                    Console.SetOut(console);
-                }
-
-                Assert.Equal(new[] { 5f, 10f, 15f }, cubes.Select(cube => cube.transform.position.x));
-                Assert.Equal(new[] { "linear", "easeInQuad", "easeOutQuad" }, cubes.Select(cube => cube.GetComponentInChildren<TextMesh>().text));
-                float[] halfway = { 5f, 2.5f, 7.5f };
-                for (int i = 0; i < cubes.Count; i++)
-                {
-                    Assert.InRange(cubes[i].transform.position.z, halfway[i] - 0.5f, halfway[i] + 0.5f);
-                }
-                play.Seconds(0.75f);   // the clamp loop starts again from 0
-                Assert.InRange(cubes[0].transform.position.z, 2f, 3f);
-                string text = log.ToString();
-                Assert.Contains("first encrypted value: 97", text);
-                Assert.Contains("decrypted with first key: 100", text);
-                Assert.Contains("decrypted with second key: 107", text);
             }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            string text = log.ToString();
+            Assert.Contains("first encrypted value: 97", text);
+            Assert.Contains("decrypted with first key: 100", text);
+            Assert.Contains("decrypted with second key: 107", text);
         }
 
         [Fact]
         public void SetRenderQueueGivesTheMaterialsTheQueuesInOrder()
         {
-            using (new Play())
+            using (new Play(null, "test"))
             {
+                Assert.Equal(3000, Play.Find<SetRenderQueue>().GetComponent<Renderer>().material.renderQueue);
+
                 var go = new GameObject("Glass");
                 var renderer = go.AddComponent<MeshRenderer>();
                 renderer.sharedMaterials = new[] { new Material(), new Material(), new Material() };
@@ -146,11 +144,6 @@ namespace Sniper.Tests
                 Wire.Set(go.AddComponent<SetRenderQueue>(), "m_queues", new[] { 3000, 3100 });
                 go.SetActive(true);
                 Assert.Equal(new[] { 3000, 3100, 2000 }, renderer.materials.Select(material => material.renderQueue));
-
-                var plain = new GameObject("Plain");
-                plain.AddComponent<MeshRenderer>().sharedMaterial = new Material();
-                plain.AddComponent<SetRenderQueue>();
-                Assert.Equal(3000, plain.GetComponent<Renderer>().material.renderQueue);
             }
         }
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Sniper.Tests
 {
-    /// <summary>A run of the game through the host's scenes and frame loop, with a fresh data folder unless one is given.</summary>
+    /// <summary>A run of the game through the host's scenes and frame loop (from "menu" unless told), with a fresh data folder unless one is given.</summary>
     public sealed class Play : IDisposable
     {
         public readonly string DataPath;
@@ -20,7 +20,7 @@ namespace Sniper.Tests
         /// A fresh data folder is a new device: unless the test named its own, it signs in with a new Google Play id, so
         /// that the shared server stand-in does not hand it an earlier test's player.
         /// </summary>
-        public Play(string dataPath = null)
+        public Play(string dataPath = null, string scene = "menu")
         {
             string mobileId = Environment.GetEnvironmentVariable(MobileIdSetting);
             if (dataPath == null && (mobileId == null || mobileId == _lastMobileId))
@@ -30,7 +30,7 @@ namespace Sniper.Tests
             }
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "sniper-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
-            Game.Start(DataPath);
+            Game.Start(DataPath, scene);
         }
 
         /// <summary>Runs frames until the condition holds, for at most the given game seconds.</summary>
