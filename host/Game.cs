@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -24,8 +25,9 @@ namespace Host
         public static string ServerAddress { get; private set; }
 
         /// <summary>
-        /// Starts the game as a new launch would: fresh game state, the settings, the server stand-in (or the running one
-        /// that env SNIPER_SERVER names as 127.0.0.1:port), the scenes, then the scene named ("menu", scene 0, unless told).
+        /// Starts the game as a new launch would: fresh game state, the settings, a new server stand-in keeping its players
+        /// in the data folder (or the running one that env SNIPER_SERVER names as 127.0.0.1:port), the scenes, then the scene
+        /// named ("menu", scene 0, unless told).
         /// </summary>
         public static void Start(string dataPath = null, string scene = "menu")
         {
@@ -41,9 +43,13 @@ namespace Host
             ResetStatics(typeof(Sniper.ApplicationManager).Assembly);
 
             ServerAddress = Environment.GetEnvironmentVariable("SNIPER_SERVER");
-            if (string.IsNullOrEmpty(ServerAddress) && Server == null)
+            if (string.IsNullOrEmpty(ServerAddress))
             {
-                Server = new GameServer.Server();
+                if (Server != null)
+                {
+                    Server.Stop();
+                }
+                Server = new GameServer.Server(Path.Combine(StandIn.DataPath, "gameserver.json"));
                 Server.Start(0);
             }
             if (Server != null)

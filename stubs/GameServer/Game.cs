@@ -1,4 +1,4 @@
-// Stands in for the game's server: the calls RequestManager sends, answered from players, sessions, tournament entrants, rating periods and a daily quest kept in memory.
+// Stands in for the game's server: the calls RequestManager sends, answered from players, sessions, tournament entrants and rating periods kept in one JSON file, and a daily quest.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -45,6 +45,7 @@ namespace GameServer
         public int Code { get; private set; }
     }
 
+    [JsonObject(MemberSerialization.OptIn)]
     internal sealed class Game
     {
         public const int InvalidSessionId = 21;
@@ -79,17 +80,21 @@ namespace GameServer
         private static readonly int[] GlobalRewards = { 5000, 2500, 1000, 500 };
         private static readonly int[] CountryRewards = { 1000, 750, 300, 100 };
 
+        private static readonly JsonSerializerSettings StateSettings = new JsonSerializerSettings { PreserveReferencesHandling = PreserveReferencesHandling.Objects };
+
         private readonly object _lock = new object();
-        private readonly Dictionary<int, Player> _players = new Dictionary<int, Player>();
-        private readonly Dictionary<string, Player> _sessions = new Dictionary<string, Player>();
+        [JsonProperty] private readonly Dictionary<int, Player> _players = new Dictionary<int, Player>();
+        [JsonProperty] private readonly Dictionary<string, Player> _sessions = new Dictionary<string, Player>();
         private readonly JArray _quests;
-        private int _nextId = 1;
+        private string _stateFile;
+        [JsonProperty] private int _nextId = 1;
 
         public string Version;
         public long RatingPeriodSeconds;
         public TextWriter Log;
 
-        public Game(string questsFile)
+        /// <summary>What it holds is read from the state file, when there is one, and written to it after each call that went well.</summary>
+        public Game(string questsFile, string stateFile)
         {
             string version = Environment.GetEnvironmentVariable("SNIPER_SERVER_VERSION");
             Version = string.IsNullOrEmpty(version) ? "1.0" : version;
@@ -99,6 +104,20 @@ namespace GameServer
             RatingPeriodSeconds = long.TryParse(periodSetting, out period) && period > 0 ? period : 7 * Day;
 
             _quests = File.Exists(questsFile) ? JArray.Parse(File.ReadAllText(questsFile)) : new JArray();
+            _stateFile = stateFile;
+            if (File.Exists(stateFile))
+            {
+                JsonConvert.PopulateObject(File.ReadAllText(stateFile), this, StateSettings);
+            }
+        }
+
+        /// <summary>Writes no more: calls still being served once the server stopped leave the state file as it is.</summary>
+        public void CloseStateFile()
+        {
+            lock (_lock)
+            {
+                _stateFile = null;
+            }
         }
 
         public static string ErrorAnswer(int code)
@@ -120,6 +139,11 @@ namespace GameServer
                     JObject result = new JObject();
                     result["error"] = 0;
                     Answer(call, request, result);
+                    if (_stateFile != null)
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_stateFile)));
+                        File.WriteAllText(_stateFile, JsonConvert.SerializeObject(this, StateSettings));
+                    }
                     answer = result.ToString(Formatting.None);
                 }
                 catch (CallError error)

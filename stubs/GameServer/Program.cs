@@ -1,4 +1,4 @@
-// Stands in for the game's server: runs the stand-in alone on 127.0.0.1 (--port N, or env SNIPER_SERVER_PORT; none or 0 = a free port).
+// Stands in for the game's server: runs the stand-in alone on 127.0.0.1 (--port N, or env SNIPER_SERVER_PORT; none or 0 = a free port), keeping what it holds in env SNIPER_SERVER_FILE (default gameserver.json in its working folder).
 using System;
 using System.Threading;
 
@@ -23,7 +23,8 @@ namespace GameServer
                 return 2;
             }
 
-            Server server = new Server();
+            string file = Environment.GetEnvironmentVariable("SNIPER_SERVER_FILE");
+            Server server = new Server(string.IsNullOrEmpty(file) ? "gameserver.json" : file);
             server.Log = Console.Out;
             server.Start(port);
             Console.WriteLine("GameServer listening on " + server.Url);

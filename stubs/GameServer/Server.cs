@@ -20,14 +20,10 @@ namespace GameServer
         private Thread _acceptThread;
         private volatile bool _running;
 
-        /// <summary>Quests from quests.json next to this assembly.</summary>
-        public Server() : this(null)
+        /// <summary>Quests from quests.json next to this assembly; players, sessions and the rest kept in the given JSON file.</summary>
+        public Server(string stateFile)
         {
-        }
-
-        public Server(string questsFile)
-        {
-            _game = new Game(questsFile ?? Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "quests.json"));
+            _game = new Game(Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "quests.json"), stateFile);
         }
 
         /// <summary>The bound port, once started.</summary>
@@ -84,6 +80,7 @@ namespace GameServer
             {
                 _acceptThread.Join();
             }
+            _game.CloseStateFile();
         }
 
         private void AcceptLoop()

@@ -13,21 +13,9 @@ namespace Sniper.Tests
     {
         public readonly string DataPath;
 
-        private const string MobileIdSetting = "SNIPER_GPGS_ID";
-        private static string _lastMobileId;
-
-        /// <summary>
-        /// A fresh data folder is a new device: unless the test named its own, it signs in with a new Google Play id, so
-        /// that the shared server stand-in does not hand it an earlier test's player.
-        /// </summary>
+        /// <summary>Starts the game on the data folder; the host's new server stand-in keeps its players there.</summary>
         public Play(string dataPath = null, string scene = "menu")
         {
-            string mobileId = Environment.GetEnvironmentVariable(MobileIdSetting);
-            if (dataPath == null && (mobileId == null || mobileId == _lastMobileId))
-            {
-                _lastMobileId = "g" + Guid.NewGuid().ToString("N");
-                Environment.SetEnvironmentVariable(MobileIdSetting, _lastMobileId);
-            }
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "sniper-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
             Game.Start(DataPath, scene);

@@ -3,6 +3,8 @@ using Sniper.Entity;
 using Sniper.GameModes;
 using Sniper.Menu;
 using Sniper.Misc;
+using Sniper.Networking;
+using Sniper.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -14,9 +16,10 @@ namespace Sniper.Tests
     public class StartTests
     {
         [Fact]
-        public void FirstStartCountsItsStepsAndGoesIntoTheTutorialThenALaterStartReachesModes()
+        public void FirstStartCountsItsStepsAndGoesIntoTheTutorialThenALaterStartReachesModesAsTheSamePlayer()
         {
             string data;
+            DataHolder.PlayerData first;
             using (var play = new Play())
             {
                 data = play.DataPath;
@@ -26,10 +29,17 @@ namespace Sniper.Tests
                 Assert.Equal(ModeType.Tutorial, MatchInformation.Instance.GameMode.GetModeType());
                 Assert.Equal(3, DataHolder.Player.Energy);
                 Assert.Equal(101, DataHolder.Player.Weapons[0]);
+                bool paid = false;
+                CommonUtils.ChangePlayerBalance(500, 0, "test", false, () => paid = true);
+                Assert.True(play.Until(() => paid));
+                first = DataHolder.Player;
             }
-            using (var play = new Play(data))
+            using (var play = new Play(data))   // its own new server stand-in, on the same data folder
             {
                 Assert.True(play.Until(() => Play.Find<ModesWindow>().IsShown));
+                Assert.Equal(first.ID, RequestManager.UserID);
+                Assert.Equal(first.Weapons, DataHolder.Player.Weapons);
+                Assert.Equal(first.Currency, DataHolder.Player.Currency);
                 Assert.Equal(BaseWindow.WindowType.Modes, MenuManager.CurrentWindow);
                 Assert.Equal("menu", SceneManager.GetActiveScene().name);
                 Assert.Equal(2, PlayerPrefs.GetInt("runs"));
