@@ -1,11 +1,7 @@
 // The start: sets the engine stand-in's settings, starts the game server stand-in and registers the two scenes.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -25,7 +21,7 @@ namespace Host
         public static string ServerAddress { get; private set; }
 
         /// <summary>
-        /// Starts the game as a new launch would: fresh game state, the settings, a new server stand-in keeping its players
+        /// Starts the game as a new launch would: fresh stand-ins, the settings, a new server stand-in keeping its players
         /// in the data folder (or the running one that env SNIPER_SERVER names as 127.0.0.1:port), the scenes, then the scene
         /// named ("menu", scene 0, unless told).
         /// </summary>
@@ -40,7 +36,6 @@ namespace Host
             Facebook.Unity.FacebookStandIn.Reset();
             GooglePlayGames.PlayGamesStandIn.Reset();
             Wire.Roots.Clear();
-            ResetStatics(typeof(Sniper.ApplicationManager).Assembly);
 
             ServerAddress = Environment.GetEnvironmentVariable("SNIPER_SERVER");
             if (string.IsNullOrEmpty(ServerAddress))
@@ -88,89 +83,6 @@ namespace Host
                 Server.Stop();
                 Server = null;
             }
-        }
-
-        private static List<KeyValuePair<FieldInfo, object>> _launchState;
-
-        /// <summary>
-        /// A new launch starts with the game's static state as its static constructors leave it: the first start records
-        /// that state (the static fields, and the collections inside the objects they hold), later starts put it back.
-        /// </summary>
-        private static void ResetStatics(Assembly assembly)
-        {
-            if (_launchState == null)
-            {
-                _launchState = new List<KeyValuePair<FieldInfo, object>>();
-                foreach (Type type in assembly.GetTypes())
-                {
-                    if (!type.IsGenericTypeDefinition)
-                    {
-                        RuntimeHelpers.RunClassConstructor(type.TypeHandle);
-                    }
-                }
-                foreach (Type type in assembly.GetTypes())
-                {
-                    foreach (FieldInfo field in StaticFields(type))
-                    {
-                        object value = field.GetValue(null);
-                        _launchState.Add(new KeyValuePair<FieldInfo, object>(field, value));
-                        if (value != null && value.GetType().Assembly == assembly)
-                        {
-                            foreach (FieldInfo inner in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                            {
-                                _launchState.Add(new KeyValuePair<FieldInfo, object>(inner, Copy(inner.GetValue(value))));
-                            }
-                        }
-                    }
-                }
-            }
-            object owner = null;
-            foreach (var entry in _launchState)
-            {
-                if (entry.Key.IsStatic)
-                {
-                    owner = entry.Value;
-                    entry.Key.SetValue(null, entry.Value);
-                }
-                else
-                {
-                    entry.Key.SetValue(owner, Copy(entry.Value));
-                }
-            }
-        }
-
-        private static IEnumerable<FieldInfo> StaticFields(Type type)
-        {
-            if (type.IsGenericTypeDefinition)
-            {
-                return new FieldInfo[0];
-            }
-            return type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                .Where(field => !field.IsLiteral && !field.IsInitOnly);
-        }
-
-        /// <summary>A fresh copy of a dictionary or list (and of the lists it holds); other values as they are.</summary>
-        private static object Copy(object value)
-        {
-            if (value is IDictionary dictionary)
-            {
-                var copy = (IDictionary)Activator.CreateInstance(value.GetType());
-                foreach (DictionaryEntry item in dictionary)
-                {
-                    copy.Add(item.Key, Copy(item.Value));
-                }
-                return copy;
-            }
-            if (value is IList list && !value.GetType().IsArray)
-            {
-                var copy = (IList)Activator.CreateInstance(value.GetType());
-                foreach (object item in list)
-                {
-                    copy.Add(item);
-                }
-                return copy;
-            }
-            return value;
         }
     }
 }

@@ -32,9 +32,6 @@ namespace Host
     /// </remarks>
     public static class MainScene
     {
-        /// <summary>The Joystick the player and the bot drag (AI._joystick); the aim controller reads its axes.</summary>
-        public static Joystick Joystick { get; private set; }
-
         private static readonly Color LocalColor = new Color(0.27f, 0.62f, 0.95f, 1f);
         private static readonly Color EnemyColor = new Color(0.85f, 0.27f, 0.27f, 1f);
 
@@ -196,14 +193,14 @@ namespace Host
             // The player's controls: the joystick and the Shoot button.
             var controls = Wire.Child<CanvasGroup>(inGame.transform, "Controls");
             controls.gameObject.AddComponent<Canvas>();
-            Joystick = Wire.Child<Joystick>(controls.transform, "Joystick");
-            Joystick.gameObject.AddComponent<Image>();
-            Joystick.transform.localPosition = new Vector3(-700f, -300f, 0f);
+            var joystick = Wire.Child<Joystick>(controls.transform, "Joystick");
+            joystick.gameObject.AddComponent<Image>();
+            joystick.transform.localPosition = new Vector3(-700f, -300f, 0f);
             var shoot = Wire.Child<Button>(controls.transform, "Shoot");
             shoot.transform.localPosition = new Vector3(700f, -300f, 0f);
             shoot.onClick.AddListener(() => hud.OnClickDispatch("Shoot"));
             Wire.Set(hud, "_controls", new[] { controls.gameObject });
-            Wire.Set(bot, "_joystick", Joystick);
+            Wire.Set(bot, "_joystick", joystick);
 
             // The move timer, shown to both players.
             var timers = Wire.Child<CanvasGroup>(inGame.transform, "Timer");

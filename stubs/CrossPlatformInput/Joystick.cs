@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityStandardAssets.CrossPlatformInput
 {
-	public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler
+	public class Joystick : MonoBehaviour, IPointerUpHandler, IDragHandler
 	{
 		public enum AxisOption
 		{
@@ -54,10 +54,6 @@ namespace UnityStandardAssets.CrossPlatformInput
 				_startPos = transform.position;
 				_hasStart = true;
 			}
-		}
-
-		public void OnPointerDown(PointerEventData data)
-		{
 		}
 
 		/// <summary>Axes from the pointer's offset to the stick's start, each clamped to MovementRange and divided by it.</summary>

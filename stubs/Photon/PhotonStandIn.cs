@@ -60,26 +60,6 @@ public static class PhotonStandIn
         return opponent;
     }
 
-    /// <summary>The opponent's device leaves the room; OnPhotonPlayerDisconnected follows on a later frame.</summary>
-    public static void LeaveOpponent(PhotonPlayer opponent)
-    {
-        Room target = PhotonNetwork.room;
-        if (target == null || opponent == null || !target.Players.Contains(opponent))
-        {
-            return;
-        }
-        StandIn.Post(() =>
-        {
-            if (PhotonNetwork.room != target || !target.Players.Contains(opponent))
-            {
-                return;
-            }
-            target.Remove(opponent);
-            PhotonNetwork.Log("opponent " + opponent + " left " + target.Name);
-            PunCallbacks.Send(b => b.OnPhotonPlayerDisconnected(opponent));
-        });
-    }
-
     /// <summary>Back to the start: disconnected, no rooms, the local player without name or properties.</summary>
     public static void Reset()
     {

@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60f;
 
-        public float orthographicSize { get; set; } = 5f;
-
         /// <summary>The first enabled Camera on an active GameObject tagged "MainCamera", or null.</summary>
         public static Camera main
         {

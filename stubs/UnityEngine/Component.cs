@@ -46,11 +46,6 @@ namespace UnityEngine
             set { m_GameObject.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return m_GameObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return m_GameObject.GetComponent<T>();
@@ -64,11 +59,6 @@ namespace UnityEngine
         public Component GetComponent(string type)
         {
             return m_GameObject.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return m_GameObject.GetComponents<T>();
         }
 
         public T GetComponentInChildren<T>()
@@ -89,16 +79,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return m_GameObject.GetComponentInParent<T>(false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            return m_GameObject.GetComponentInParent<T>(includeInactive);
         }
     }
 }

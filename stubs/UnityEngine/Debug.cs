@@ -17,11 +17,6 @@ namespace UnityEngine
             Write(ToText(message));
         }
 
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write(string.Format(format, args));
-        }
-
         public static void LogWarning(object message)
         {
             Write("Warning: " + ToText(message));
@@ -50,11 +45,6 @@ namespace UnityEngine
                 return;
             }
             Write("Exception: " + exception.GetType().FullName + ": " + exception.Message + Environment.NewLine + exception.StackTrace);
-        }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
         }
 
         private static string ToText(object message)

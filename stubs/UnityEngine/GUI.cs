@@ -63,8 +63,5 @@ namespace UnityEngine
 
         /// <summary>left + right.</summary>
         public int horizontal { get { return left + right; } }
-
-        /// <summary>top + bottom.</summary>
-        public int vertical { get { return top + bottom; } }
     }
 }

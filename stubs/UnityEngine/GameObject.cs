@@ -102,11 +102,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public bool CompareTag(string tag)
-        {
-            return m_Tag == tag;
-        }
-
         public void SetActive(bool value)
         {
             if (m_Destroyed || m_ActiveSelf == value)
@@ -190,13 +185,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            List<T> found = new List<T>();
-            CollectOwn(typeof(T), found);
-            return found.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -224,29 +212,6 @@ namespace UnityEngine
             List<T> found = new List<T>();
             CollectInChildren(typeof(T), includeInactive, found, false);
             return found.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return GetComponentInParent<T>(false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
-            {
-                GameObject go = t.m_GameObject;
-                if (!includeInactive && !go.activeInHierarchy)
-                {
-                    continue;
-                }
-                Component component = go.GetComponent(typeof(T));
-                if (!(component is null))
-                {
-                    return (T)(object)component;
-                }
-            }
-            return default(T);
         }
 
         private void CollectOwn<T>(Type type, List<T> into)
@@ -326,19 +291,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> found = new List<GameObject>();
-            foreach (GameObject go in Engine.SceneObjectsSnapshot())
-            {
-                if (go.IsAliveAndActive && go.m_Tag == tag)
-                {
-                    found.Add(go);
-                }
-            }
-            return found.ToArray();
         }
 
         /// <summary>A GameObject of the primitive's name; a Cube gets a BoxCollider of size 1 and a MeshRenderer.</summary>

@@ -21,12 +21,6 @@ namespace UnityEngine
             return s_Down.Contains(key);
         }
 
-        /// <summary>A pressed key is held for the one frame it is down in.</summary>
-        public static bool GetKey(KeyCode key)
-        {
-            return s_Down.Contains(key);
-        }
-
         internal static void Press(KeyCode key)
         {
             lock (s_Lock)

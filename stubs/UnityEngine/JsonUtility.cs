@@ -36,15 +36,6 @@ namespace UnityEngine
             }
             return JsonConvert.DeserializeObject(json, type, Serialization.Settings);
         }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null)
-            {
-                return;
-            }
-            JsonConvert.PopulateObject(json, objectToOverwrite, Serialization.Settings);
-        }
     }
 
     /// <summary>Unity's serialization rules, by reflection.</summary>

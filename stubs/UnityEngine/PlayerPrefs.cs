@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>Read lazily from the file; written on Save and on every change.</summary>
+    /// <summary>Read lazily from the file; written on every change.</summary>
     public static class PlayerPrefs
     {
         private static readonly object s_Lock = new object();
@@ -77,35 +77,6 @@ namespace UnityEngine
             lock (s_Lock)
             {
                 return Values().ContainsKey(key);
-            }
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (s_Lock)
-            {
-                if (Values().Remove(key))
-                {
-                    Write();
-                }
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (s_Lock)
-            {
-                Values().Clear();
-                Write();
-            }
-        }
-
-        public static void Save()
-        {
-            lock (s_Lock)
-            {
-                Values();
-                Write();
             }
         }
 

@@ -67,11 +67,6 @@ namespace UnityEngine
             w = newW;
         }
 
-        public void Normalize()
-        {
-            this = Normalize(this);
-        }
-
         public static Quaternion Normalize(Quaternion q)
         {
             float mag = (float)Math.Sqrt(Dot(q, q));
@@ -220,14 +215,6 @@ namespace UnityEngine
             return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
         }
 
-        /// <summary>The angle in degrees (0..180) between two rotations.</summary>
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(Normalize(a), Normalize(b))), 1f);
-            if (dot > 1f - kEpsilon) return 0f;
-            return (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-        }
-
         /// <summary>Normalized linear interpolation (t clamped to 0..1), along the shorter way.</summary>
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
@@ -242,41 +229,6 @@ namespace UnityEngine
                 a.y + (b.y - a.y) * t,
                 a.z + (b.z - a.z) * t,
                 a.w + (b.w - a.w) * t));
-        }
-
-        /// <summary>Spherical interpolation (t clamped to 0..1), along the shorter way.</summary>
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            a = Normalize(a);
-            b = Normalize(b);
-            float dot = Dot(a, b);
-            if (dot < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                dot = -dot;
-            }
-            if (dot > 0.9995f) return LerpUnclamped(a, b, t);
-            double theta = Math.Acos(dot);
-            double sinTheta = Math.Sin(theta);
-            float wa = (float)(Math.Sin((1.0 - t) * theta) / sinTheta);
-            float wb = (float)(Math.Sin(t * theta) / sinTheta);
-            return Normalize(new Quaternion(
-                wa * a.x + wb * b.x,
-                wa * a.y + wb * b.y,
-                wa * a.z + wb * b.z,
-                wa * a.w + wb * b.w));
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f) return to;
-            return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
 
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)

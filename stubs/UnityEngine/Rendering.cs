@@ -1,5 +1,4 @@
-// Stands in for the Unity engine (UnityEngine): Material, Renderer, MeshRenderer, SpriteRenderer, TextMesh, Skybox and ParticleSystem, kept as data (nothing is drawn).
-using System.Collections.Generic;
+// Stands in for the Unity engine (UnityEngine): Material, Renderer, MeshRenderer, SpriteRenderer, TextMesh and Skybox, kept as data (nothing is drawn).
 
 namespace UnityEngine
 {
@@ -12,8 +11,6 @@ namespace UnityEngine
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private Texture m_MainTexture;
         [SerializeField] private int m_RenderQueue = 2000;
-        private Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-        private Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
         /// <summary>A blank white material (render queue 2000, the geometry queue).</summary>
         public Material()
@@ -26,8 +23,6 @@ namespace UnityEngine
             m_Color = source.m_Color;
             m_MainTexture = source.m_MainTexture;
             m_RenderQueue = source.m_RenderQueue;
-            m_Colors = new Dictionary<string, Color>(source.m_Colors);
-            m_Textures = new Dictionary<string, Texture>(source.m_Textures);
             name = source.name;
         }
 
@@ -49,34 +44,6 @@ namespace UnityEngine
         {
             get { return m_RenderQueue; }
             set { m_RenderQueue = value; }
-        }
-
-        public void SetColor(string name, Color value)
-        {
-            if (name == "_Color") m_Color = value;
-            else m_Colors[name] = value;
-        }
-
-        /// <summary>The colour set under name; clear (0,0,0,0) when none was set.</summary>
-        public Color GetColor(string name)
-        {
-            if (name == "_Color") return m_Color;
-            Color value;
-            return m_Colors.TryGetValue(name, out value) ? value : Color.clear;
-        }
-
-        public void SetTexture(string name, Texture value)
-        {
-            if (name == "_MainTex") m_MainTexture = value;
-            else m_Textures[name] = value;
-        }
-
-        /// <summary>The texture set under name; null when none was set.</summary>
-        public Texture GetTexture(string name)
-        {
-            if (name == "_MainTex") return m_MainTexture;
-            Texture value;
-            return m_Textures.TryGetValue(name, out value) ? value : null;
         }
     }
 
@@ -214,24 +181,6 @@ namespace UnityEngine
         {
             get { return m_Material; }
             set { m_Material = value; }
-        }
-    }
-
-    /// <summary>A particle system as data: Play and Stop set isPlaying (no particles are made).</summary>
-    public class ParticleSystem : Component
-    {
-        private bool m_Playing;
-
-        public bool isPlaying { get { return m_Playing; } }
-
-        public void Play()
-        {
-            m_Playing = true;
-        }
-
-        public void Stop()
-        {
-            m_Playing = false;
         }
     }
 }

@@ -66,39 +66,6 @@ namespace UnityEngine
             return m_Pixels[y * m_Width + x];
         }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            m_Pixels[y * m_Width + x] = color;
-        }
-
-        /// <summary>Every pixel, row by row from the bottom.</summary>
-        public Color[] GetPixels()
-        {
-            Color[] result = new Color[m_Pixels.Length];
-            for (int i = 0; i < m_Pixels.Length; i++) result[i] = m_Pixels[i];
-            return result;
-        }
-
-        public Color32[] GetPixels32()
-        {
-            return (Color32[])m_Pixels.Clone();
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length != m_Pixels.Length)
-                throw new ArgumentException("SetPixels: the array must hold width*height colours.");
-            for (int i = 0; i < colors.Length; i++) m_Pixels[i] = colors[i];
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length != m_Pixels.Length)
-                throw new ArgumentException("SetPixels32: the array must hold width*height colours.");
-            Array.Copy(colors, m_Pixels, colors.Length);
-        }
-
         /// <summary>Uploads to the GPU in Unity; there is no GPU here, so the pixels are already where they are read from.</summary>
         public void Apply()
         {
@@ -110,15 +77,6 @@ namespace UnityEngine
 
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
         {
-        }
-
-        /// <summary>Resizes to width x height with blank pixels (as Unity, the content is not kept).</summary>
-        public bool Resize(int width, int height)
-        {
-            m_Width = Math.Max(0, width);
-            m_Height = Math.Max(0, height);
-            m_Pixels = new Color32[m_Width * m_Height];
-            return true;
         }
 
         /// <summary>Decodes PNG or JPG bytes into this texture (RGBA32, resized to the image). False, texture unchanged, when the bytes are not an image.</summary>
@@ -154,11 +112,6 @@ namespace UnityEngine
             m_Pixels = pixels;
             m_Format = TextureFormat.RGBA32;
             return true;
-        }
-
-        public bool LoadImage(byte[] data, bool markNonReadable)
-        {
-            return LoadImage(data);
         }
 
         /// <summary>The texture as an RGBA PNG (top row first, as PNG has it).</summary>
@@ -261,8 +214,6 @@ namespace UnityEngine
 
         /// <summary>The sprite's rectangle on the texture, in pixels.</summary>
         public Rect rect { get { return m_Rect; } }
-
-        public Rect textureRect { get { return m_Rect; } }
 
         /// <summary>The pivot in pixels from the rect's bottom-left corner (as Unity; Create takes it normalized).</summary>
         public Vector2 pivot { get { return m_Pivot; } }

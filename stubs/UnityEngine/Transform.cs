@@ -239,32 +239,12 @@ namespace UnityEngine
             return new Vector3(SafeDivide(unrotated.x, m_LocalScale.x), SafeDivide(unrotated.y, m_LocalScale.y), SafeDivide(unrotated.z, m_LocalScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
         private static float SafeDivide(float value, float by)
         {
             return by == 0f ? 0f : value / by;
         }
 
         // ---- motion ----
-
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
 
         public void Rotate(Vector3 eulers)
         {
@@ -282,11 +262,6 @@ namespace UnityEngine
             {
                 rotation = delta * rotation;
             }
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
         }
 
         public void Rotate(Vector3 axis, float angle)
@@ -310,11 +285,6 @@ namespace UnityEngine
         public void LookAt(Transform target)
         {
             LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
         }
 
         public void LookAt(Vector3 worldPosition)

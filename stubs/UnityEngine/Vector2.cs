@@ -43,9 +43,6 @@ namespace UnityEngine
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
         public static Vector2 up { get { return new Vector2(0f, 1f); } }
-        public static Vector2 down { get { return new Vector2(0f, -1f); } }
-        public static Vector2 left { get { return new Vector2(-1f, 0f); } }
-        public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
         public float sqrMagnitude { get { return x * x + y * y; } }
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
@@ -73,18 +70,7 @@ namespace UnityEngine
             else this = zero;
         }
 
-        public void Scale(Vector2 scale)
-        {
-            x *= scale.x;
-            y *= scale.y;
-        }
-
-        public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-        public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-        public static float SqrMagnitude(Vector2 a) { return a.sqrMagnitude; }
-        public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y)); }
-        public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y)); }
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
@@ -94,29 +80,6 @@ namespace UnityEngine
         public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t)
         {
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
-
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-        {
-            Vector2 delta = target - current;
-            float dist = delta.magnitude;
-            if (dist <= maxDistanceDelta || dist == 0f) return target;
-            return current + delta / dist * maxDistanceDelta;
-        }
-
-        /// <summary>The unsigned angle in degrees (0..180) between the two vectors; 0 if either is (near) zero.</summary>
-        public static float Angle(Vector2 from, Vector2 to)
-        {
-            float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < 1e-15f) return 0f;
-            float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-            return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-        }
-
-        public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
-        {
-            if (vector.sqrMagnitude > maxLength * maxLength) return vector.normalized * maxLength;
-            return vector;
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }

@@ -54,8 +54,6 @@ namespace UnityEngine
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-        public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
         public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
@@ -76,13 +74,6 @@ namespace UnityEngine
             this = Normalize(this);
         }
 
-        public void Scale(Vector3 scale)
-        {
-            x *= scale.x;
-            y *= scale.y;
-            z *= scale.z;
-        }
-
         public static Vector3 Normalize(Vector3 value)
         {
             float mag = value.magnitude;
@@ -97,10 +88,6 @@ namespace UnityEngine
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-        public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
-        public static float Magnitude(Vector3 v) { return v.magnitude; }
-        public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
-        public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
@@ -112,14 +99,6 @@ namespace UnityEngine
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 delta = target - current;
-            float dist = delta.magnitude;
-            if (dist <= maxDistanceDelta || dist == 0f) return target;
-            return current + delta / dist * maxDistanceDelta;
-        }
-
         /// <summary>The unsigned angle in degrees (0..180) between the two vectors; 0 if either is (near) zero.</summary>
         public static float Angle(Vector3 from, Vector3 to)
         {
@@ -127,12 +106,6 @@ namespace UnityEngine
             if (denominator < 1e-15f) return 0f;
             float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-        }
-
-        public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-        {
-            if (vector.sqrMagnitude > maxLength * maxLength) return vector.normalized * maxLength;
-            return vector;
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }

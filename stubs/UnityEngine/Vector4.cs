@@ -65,7 +65,6 @@ namespace UnityEngine
         }
 
         public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
-        public static Vector4 one { get { return new Vector4(1f, 1f, 1f, 1f); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z + w * w; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
@@ -89,28 +88,6 @@ namespace UnityEngine
             float mag = a.magnitude;
             if (mag > kEpsilon) return a / mag;
             return zero;
-        }
-
-        public static float Dot(Vector4 a, Vector4 b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-        public static float Distance(Vector4 a, Vector4 b) { return (a - b).magnitude; }
-        public static Vector4 Scale(Vector4 a, Vector4 b) { return new Vector4(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w); }
-
-        public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
-        {
-            return LerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Vector4 LerpUnclamped(Vector4 a, Vector4 b, float t)
-        {
-            return new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
-        }
-
-        public static Vector4 MoveTowards(Vector4 current, Vector4 target, float maxDistanceDelta)
-        {
-            Vector4 delta = target - current;
-            float dist = delta.magnitude;
-            if (dist <= maxDistanceDelta || dist == 0f) return target;
-            return current + delta / dist * maxDistanceDelta;
         }
 
         public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }

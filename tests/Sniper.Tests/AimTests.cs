@@ -1,5 +1,4 @@
 using System.Linq;
-using Host;
 using Sniper.Controllers;
 using Sniper.Entity;
 using Sniper.Menu;
@@ -9,6 +8,7 @@ using Sniper.Weapons;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
 namespace Sniper.Tests
@@ -22,7 +22,7 @@ namespace Sniper.Tests
             using (var play = new Play())
             {
                 Assert.True(play.Until(() => Play.Find<AimController>() != null && !MatchController.CanShoot));
-                Vector3 stick = MainScene.Joystick.transform.position;
+                Vector3 stick = Play.Find<Joystick>().transform.position;
                 Quaternion before = Camera.main.transform.rotation;
                 Drag(stick, 100f, 100f);   // held before the first move: nothing moves
                 Assert.True(play.Until(() => MatchController.CanShoot));
@@ -92,11 +92,11 @@ namespace Sniper.Tests
             var pointer = new PointerEventData(EventSystem.current) { position = stick + new Vector3(x, y, 0f) };
             if (x == 0f && y == 0f)
             {
-                MainScene.Joystick.OnPointerUp(pointer);
+                Play.Find<Joystick>().OnPointerUp(pointer);
             }
             else
             {
-                MainScene.Joystick.OnDrag(pointer);
+                Play.Find<Joystick>().OnDrag(pointer);
             }
         }
     }

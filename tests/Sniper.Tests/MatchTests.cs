@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BansheeGz.BGSpline.Components;
 using BansheeGz.BGSpline.Curve;
-using Host;
 using Sniper.Controllers;
 using Sniper.Entity;
 using Sniper.Menu;
@@ -27,7 +26,7 @@ namespace Sniper.Tests
                 Assert.Equal(new float[] { 20, 20, 25, 30 }, Shots(play, 0.5f, 1.5f, 0.5f, 0.5f, 0.5f, 0.93f, 0.52f, 0.5f));
                 Assert.True(play.Until(() => Shown("_tutorialResults")));
                 Assert.Equal(22f, MatchInformation.Instance.Players[0].CurrentScore);
-                Assert.Equal("LEVEL 1", Wire.Get<Text>(InfoBox(play), "_headerText").text);
+                Assert.Equal("LEVEL 1", Play.Get<Text>(InfoBox(play), "_headerText").text);
                 Assert.Equal(BaseWindow.WindowType.Career, MenuManager.CurrentWindow);
             }
         }
@@ -44,9 +43,9 @@ namespace Sniper.Tests
                 Assert.Equal(new float[] { 30, 45, 60, 75, 90 }, Shots(play, 0.5f, 0.5f, 0.5f, 0.975f, 0.5f, 1.5f, 0.625f, 0.5f, 0.5f, 0.275f));
                 Assert.Equal(1, MatchInformation.Instance.MultiplayerLevel.ID);
                 Assert.True(play.Until(() => Shown("_practiceResults")));
-                Assert.Equal("25", Wire.Get<Text>(Play.Find<ScoreController>(), "_practiceTotalText").text);
+                Assert.Equal("25", Play.Get<Text>(Play.Find<ScoreController>(), "_practiceTotalText").text);
                 Assert.True(play.Until(() => In("menu") && Play.Find<WeaponListWindow>().IsShown));
-                Assert.Equal(AimType.IronSight, Wire.Get<AimType>(Play.Find<WeaponListWindow>(), "_openedArsenal"));
+                Assert.Equal(AimType.IronSight, Play.Get<AimType>(Play.Find<WeaponListWindow>(), "_openedArsenal"));
             }
         }
 
@@ -58,19 +57,19 @@ namespace Sniper.Tests
                 int energy = DataHolder.Player.Energy, coins = DataHolder.Player.Currency, experience = DataHolder.Player.Experience;
                 Play.Find<ModesWindow>().OnCareerButton();
                 Assert.True(play.Until(() => Play.Find<CareerWindow>().IsShown));
-                Array.Find(UnityEngine.Object.FindObjectsOfType<CareerLevelButton>(), b => Wire.Get<int>(b, "_taskID") == 1).ChooseThisLevel();
-                Assert.Equal("Earn 25-45 points with 5 shots.", Wire.Get<Text>(InfoBox(play), "_message").text);
+                Array.Find(UnityEngine.Object.FindObjectsOfType<CareerLevelButton>(), b => Play.Get<int>(b, "_taskID") == 1).ChooseThisLevel();
+                Assert.Equal("Earn 25-45 points with 5 shots.", Play.Get<Text>(InfoBox(play), "_message").text);
                 InfoBox(play).Play();
                 Assert.Equal(energy - 1, DataHolder.Player.Energy);
                 Shots(play, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.97f, 0.55f, 0.55f, 0.5f, -0.2f);   // 10, 10, 1, 9, a miss
-                Assert.Equal(30f, Wire.Get<Slider>(Play.Find<ScoreController>(), "_progressSlider").value);
+                Assert.Equal(30f, Play.Get<Slider>(Play.Find<ScoreController>(), "_progressSlider").value);
                 Assert.True(play.Until(() => Shown("_careerResults")));
                 Assert.Equal(1, PlayerPrefs.GetInt("career_lvl_1"));
                 Assert.Equal(energy, DataHolder.Player.Energy);
                 Assert.True(play.Until(() => DataHolder.Player.Experience == experience + 20 && DataHolder.Player.Currency == coins + 100));
 
                 Play.Find<MatchResultWindow>().OnNextCareerButton();
-                Assert.Equal("LEVEL 2", Wire.Get<Text>(InfoBox(play), "_headerText").text);
+                Assert.Equal("LEVEL 2", Play.Get<Text>(InfoBox(play), "_headerText").text);
             }
         }
 
@@ -115,7 +114,7 @@ namespace Sniper.Tests
                 TimeOut(play);
                 Assert.Equal(0, DataHolder.Player.Energy);
                 int dollars = DataHolder.Player.SuperCurrency;
-                Assert.Equal(CurrencyType.dollars, Wire.Get<CurrencyType>(Play.Find<UIController>(), "_buySecondChanceFor"));
+                Assert.Equal(CurrencyType.dollars, Play.Get<CurrencyType>(Play.Find<UIController>(), "_buySecondChanceFor"));
                 Play.Find<UIController>().OnCareerBuyContinuation();
                 Assert.True(play.Until(() => DataHolder.Player.SuperCurrency == dollars - 2));
                 Assert.True(play.Until(() => Shown("_careerResults")));
@@ -167,7 +166,7 @@ namespace Sniper.Tests
         private static bool Shown(string panel)
         {
             var results = Play.Find<MatchResultWindow>();
-            return results != null && Wire.Get<GameObject>(results, panel).activeSelf;
+            return results != null && Play.Get<GameObject>(results, panel).activeSelf;
         }
 
         private static CareerLevelInfoMessageBox InfoBox(Play play)
@@ -178,7 +177,7 @@ namespace Sniper.Tests
 
         private static bool Offered()
         {
-            return Wire.Get<GameObject>(Play.Find<UIController>(), "_offerPopup").activeSelf;
+            return Play.Get<GameObject>(Play.Find<UIController>(), "_offerPopup").activeSelf;
         }
 
         /// <summary>Lets the career match run out of time with no shot, until the continuation offer is up.</summary>
@@ -229,7 +228,7 @@ namespace Sniper.Tests
             var shooter = Play.Find<ShootController>();
             if (TargetController.DistanceToTarget > WeaponController.CurrentWeapon.SightingRange)
             {
-                BGCcMath math = Wire.Get<BGCurve>(shooter, "_bulletTrajectory").GetComponent<BGCcMath>();
+                BGCcMath math = Play.Get<BGCurve>(shooter, "_bulletTrajectory").GetComponent<BGCcMath>();
                 Vector3 aim = math.CalcByDistance(BGCurveBaseMath.Field.Position, math.GetDistance(3) / WeaponController.CurrentWeapon.SightingRange * TargetController.DistanceToTarget, true);
                 yOffset += (aim - shooter.transform.position).normalized.y * WeaponController.Compensation;
             }

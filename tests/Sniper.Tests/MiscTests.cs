@@ -108,7 +108,7 @@ namespace Sniper.Tests
                 using (var play = new Play(null, "test"))
                 {
                     play.Seconds(0.5f);
-                    var cubes = Wire.Get<List<GameObject>>(Play.Find<LTtest>(), "_animatedObjs");
+                    var cubes = Play.Get<List<GameObject>>(Play.Find<LTtest>(), "_animatedObjs");
                     Assert.Equal(new[] { 5f, 10f, 15f }, cubes.Select(cube => cube.transform.position.x));
                     Assert.Equal(new[] { "linear", "easeInQuad", "easeOutQuad" }, cubes.Select(cube => cube.GetComponentInChildren<TextMesh>().text));
                     float[] halfway = { 5f, 2.5f, 7.5f };
@@ -155,7 +155,7 @@ namespace Sniper.Tests
                 var rotater = Play.Find<CameraRotater>();
                 Vector3 first = rotater.transform.forward;
                 play.Seconds(5f);
-                Vector3 point = Wire.Get<BGCcMath>(rotater, "_math").CalcPositionByDistanceRatio(Wire.Get<float>(rotater, "_ratio"));
+                Vector3 point = Play.Get<BGCcMath>(rotater, "_math").CalcPositionByDistanceRatio(Play.Get<float>(rotater, "_ratio"));
                 Assert.InRange(Vector3.Angle(rotater.transform.forward, point - rotater.transform.position), 0f, 2f);
                 Assert.InRange(Vector3.Angle(first, rotater.transform.forward), 20f, 180f);
             }
@@ -167,10 +167,10 @@ namespace Sniper.Tests
             using (var play = StartAtModes())
             {
                 var changer = Play.Find<BackgroundChanger>();
-                var image = Wire.Get<Image>(changer, "_backgroundImage");
+                var image = Play.Get<Image>(changer, "_backgroundImage");
                 Assert.Equal(Background.BackgroundType.Skybox, changer.GetCurrentBackgroundType());
                 Assert.False(image.gameObject.activeSelf);
-                Assert.NotNull(Wire.Get<Skybox>(changer, "_skybox").material);
+                Assert.NotNull(Play.Get<Skybox>(changer, "_skybox").material);
 
                 Settle(play);
                 Assert.Equal(Background.BackgroundType.Skybox, changer.GetCurrentBackgroundType());
@@ -190,10 +190,7 @@ namespace Sniper.Tests
         /// <summary>A start whose data says the game ran before: it reaches the Modes window.</summary>
         private static Play StartAtModes()
         {
-            string data = Path.Combine(Path.GetTempPath(), "sniper-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "playerprefs.json"), "{\"runs\": 1}");
-            var play = new Play(data);
+            var play = new Play(prefs: "{\"runs\": 1}");
             Assert.True(play.Until(() => Play.Find<ModesWindow>().IsShown));
             return play;
         }

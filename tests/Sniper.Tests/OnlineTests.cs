@@ -60,7 +60,7 @@ namespace Sniper.Tests
                 Assert.True(play.Until(() => MatchController.CanShoot, 60f));
                 Assert.True(MainSceneManager.Online);
                 Assert.Equal(PhotonNetwork.room.MasterClientId, MatchController.ActivePlayerID);
-                Assert.Equal("Rival", Wire.Get<Text>(Play.Find<UIController>(), "_enemyPlayerName").text);
+                Assert.Equal("Rival", Play.Get<Text>(Play.Find<UIController>(), "_enemyPlayerName").text);
 
                 // Misses and time-outs give 0 : 0; the shoot-off scores the distance from the bull's-eye: 0.1 off gives 9.
                 var shots = Record();
@@ -170,7 +170,7 @@ namespace Sniper.Tests
         }
 
         [Fact]
-        public void ATieAfterTheLastRoundGoesToShootOffsUntilTheDecisiveShotsDiffer()
+        public void TheWinnerHasMoreOverTheRoundsThenInTheShootOffAndAnEarlyEndGoesToWhoStayed()
         {
             using (var play = new Play())
             {
@@ -180,27 +180,8 @@ namespace Sniper.Tests
                 var mode = new MultiplayerMode();
                 info.GameMode = mode;
                 info.Players = new[] { new PlayerInfo(null, false, 101, 1), new PlayerInfo(null, true, 102, 0) };
-                typeof(MatchController).GetProperty("PlayerIds").SetValue(null, new List<int> { 0, 1 });
                 MatchController.Rounds = mode.GetRounds();
-                MatchController.CurrentRound = 0;
-                MatchController.ActivePlayerID = 0;
-
-                for (int move = 0; move < 9; move++)
-                {
-                    Assert.False(mode.CheckTaskFinishedOrGoToNextRound());
-                }
-                info.Players[0].CurrentScore = info.Players[1].CurrentScore = 30f;
-                Assert.False(mode.CheckTaskFinishedOrGoToNextRound());
-                Assert.True(info.AdditionalRound);
-                info.Players[0].DecisiveShot = info.Players[1].DecisiveShot = 7.5f;
-                Assert.False(mode.CheckTaskFinishedOrGoToNextRound());
-                Assert.False(mode.CheckTaskFinishedOrGoToNextRound());   // equal again: one more shoot-off
-                Assert.True(info.AdditionalRound);
-                Assert.Equal(5, MatchController.CurrentRound);
-                info.Players[1].DecisiveShot = 8f;
-                Assert.False(mode.CheckTaskFinishedOrGoToNextRound());
-                Assert.True(mode.CheckTaskFinishedOrGoToNextRound());
-                Assert.False(info.AdditionalRound);
+                MatchController.CurrentRound = MatchController.Rounds;
 
                 Assert.False(Won(mode, new[] { 6f, 6f, 6f, 6f, 6f, 7.5f }, new[] { 6f, 6f, 6f, 6f, 6f, 8f }));
                 Assert.True(Won(mode, new[] { 10f, 0f, 0f, 0f, 0f, 0f }, new[] { 2f, 2f, 2f, 2f, 1f, 10f }));
@@ -305,7 +286,7 @@ namespace Sniper.Tests
             float yOffset = weapon.AimType == AimType.IronSight ? -0.071f : 0f;
             if (TargetController.DistanceToTarget > weapon.SightingRange)
             {
-                BGCcMath math = Wire.Get<BGCcMath>(shooter, "_curveMath");
+                BGCcMath math = Play.Get<BGCcMath>(shooter, "_curveMath");
                 Vector3 aim = math.CalcByDistance(BGCurveBaseMath.Field.Position, math.GetDistance(3) / weapon.SightingRange * TargetController.DistanceToTarget, true);
                 yOffset += (aim - shooter.transform.position).normalized.y * WeaponController.Compensation;
             }

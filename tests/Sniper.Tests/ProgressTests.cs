@@ -25,21 +25,8 @@ using QuestEvent = Sniper.Misc.DailyQuestsManager.QuestEvent;
 namespace Sniper.Tests
 {
     /// <summary>J13 daily quest, J14 ratings and tournament, J15 profile, J16 Facebook, J18 achievements, J19 levels.</summary>
-    public class ProgressTests : IDisposable
+    public class ProgressTests
     {
-        private readonly string _googleId = Environment.GetEnvironmentVariable("SNIPER_GPGS_ID");
-
-        public ProgressTests()
-        {
-            // A Google Play user of its own: the shared server registers a new player for each test.
-            Environment.SetEnvironmentVariable("SNIPER_GPGS_ID", "g" + Guid.NewGuid().ToString("N"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("SNIPER_GPGS_ID", _googleId);
-        }
-
         [Fact]
         public void DailyQuestCountsCareerMatchesSendsItsCompletionOnceAndPaysItsReward()
         {
@@ -118,7 +105,7 @@ namespace Sniper.Tests
                     rating.ChangeRatingView(tab);
                     Assert.Equal(new[] { "Tournament", "Country Rating", "Global Rating" }[tab], Text(rating, "_tableDescription"));
                     Assert.Matches("^(\\d+d )?(\\d+h )?\\d+m$", Text(rating, "_tableResetMessage"));
-                    Assert.Equal(DataHolder.Player.Name, Text(Wire.Get<RateLine>(rating, "_independentPlayerRateLine"), "_name"));
+                    Assert.Equal(DataHolder.Player.Name, Text(Play.Get<RateLine>(rating, "_independentPlayerRateLine"), "_name"));
                 }
                 rating.ChangeRatingView(3);      // friends without a login: it is asked first; No goes back to Global
                 var ask = Play.Find<YesNoCancelMessageBox>();
@@ -204,11 +191,11 @@ namespace Sniper.Tests
                 Assert.Equal("ok", Program.Execute("UserInfoMessageBox EditCountry"));
                 Assert.Equal("ok", Program.Execute("CountryItem#2 ChangeCountry"));     // the list's second country
                 Assert.True(play.Until(() => DataHolder.CountryRating != null && DataHolder.CountryRating.Country == 24));
-                Assert.Equal("24", Wire.Get<Image>(Play.Find<MenuManager>(), "_countryIcon").sprite.texture.name);
+                Assert.Equal("24", Play.Get<Image>(Play.Find<MenuManager>(), "_countryIcon").sprite.texture.name);
                 Assert.Equal("Ukraine", Text(box, "_countryName"));
 
                 box.ChangeView(1);
-                Assert.True(Wire.Get<GameObject>(box, "_achievementsContainer").activeInHierarchy);
+                Assert.True(Play.Get<GameObject>(box, "_achievementsContainer").activeInHierarchy);
             }
         }
 
@@ -225,14 +212,14 @@ namespace Sniper.Tests
                 reward.OnPositive();
                 Assert.True(play.Until(() => DataHolder.Player.SuperCurrency == dollars + 10));
                 Assert.True(play.Until(() => DataHolder.Player.Name == Facebook.Unity.FacebookStandIn.LocalUserName));
-                Assert.Equal(128, Wire.Get<Image>(menu, "_playerAvatar").sprite.texture.width);
+                Assert.Equal(128, Play.Get<Image>(menu, "_playerAvatar").sprite.texture.width);
                 Play.Find<UserInfoMessageBox>().ChangeNickname("Sniper42");     // a name of one's own stays
                 Assert.True(play.Until(() => DataHolder.Player.Name == "Sniper42"));
                 play.Seconds(3);
                 Assert.Equal("Sniper42", DataHolder.Player.Name);
 
                 menu.FBLogin();     // logged in: logs out
-                Assert.Equal("DefaultAvatar", Wire.Get<Image>(menu, "_playerAvatar").sprite.name);
+                Assert.Equal("DefaultAvatar", Play.Get<Image>(menu, "_playerAvatar").sprite.name);
                 menu.FBLogin();
                 Assert.True(play.Until(() => FacebookManager.IsLoggedIn));
                 play.Seconds(3);
@@ -272,15 +259,15 @@ namespace Sniper.Tests
                 PlayCareer(play, 2);
                 ToMenu(play);
                 Assert.Equal("1", Text(Play.Find<MenuManager>(), "_lvlText"));
-                Assert.Equal(75f, Wire.Get<BarFiller>(Play.Find<MenuManager>(), "_exlFiller").Value);
+                Assert.Equal(75f, Play.Get<BarFiller>(Play.Find<MenuManager>(), "_exlFiller").Value);
                 int dollars = DataHolder.Player.SuperCurrency;
                 var results = PlayCareer(play, 1);      // 60 more: the bar's steps of 10 from 75 pass 100, the level's end
                 Assert.Equal("2", Text(results, "_careerLvlText"));
-                Assert.Equal(35f, Wire.Get<BarFiller>(results, "_careerExpSlider").Value);
+                Assert.Equal(35f, Play.Get<BarFiller>(results, "_careerExpSlider").Value);
                 Assert.Equal(dollars + 5, DataHolder.Player.SuperCurrency);
                 ToMenu(play);
                 Assert.Equal("2", Text(Play.Find<MenuManager>(), "_lvlText"));
-                Assert.Equal(35f, Wire.Get<BarFiller>(Play.Find<MenuManager>(), "_exlFiller").Value);
+                Assert.Equal(35f, Play.Get<BarFiller>(Play.Find<MenuManager>(), "_exlFiller").Value);
                 var opened = Play.Find<NewLevelOpenedMessageBox>();
                 Assert.True(play.Until(() => opened.IsShown));
                 Assert.Equal("Quarry", Text(opened, "_levelName"));
@@ -293,9 +280,7 @@ namespace Sniper.Tests
         /// <summary>A start whose data says the game ran before: the Modes window, full energy.</summary>
         private static Play StartAtModes()
         {
-            string data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sniper-test-" + Guid.NewGuid().ToString("N"))).FullName;
-            File.WriteAllText(Path.Combine(data, "playerprefs.json"), "{\"runs\": 1, \"energy\": 3}");
-            var play = new Play(data);
+            var play = new Play(prefs: "{\"runs\": 1, \"energy\": 3}");
             Assert.True(play.Until(() => Play.Find<ModesWindow>().IsShown));
             return play;
         }
@@ -341,7 +326,7 @@ namespace Sniper.Tests
         {
             Play.Find<ModesWindow>().ShowQuestInfo();
             Assert.True(play.Until(() => Play.Find<QuestInfoMessageBox>().IsShown));
-            return Wire.Get<QuestItem>(Play.Find<QuestInfoMessageBox>(), "_mainQuestItem");
+            return Play.Get<QuestItem>(Play.Find<QuestInfoMessageBox>(), "_mainQuestItem");
         }
 
         private static Quest SetQuest(long timeLeft, Goal goal)
@@ -353,7 +338,7 @@ namespace Sniper.Tests
 
         private static string Text(Component owner, string field)
         {
-            return Wire.Get<Text>(owner, field).text;
+            return Play.Get<Text>(owner, field).text;
         }
 
         private static int Steps(string achievementId)

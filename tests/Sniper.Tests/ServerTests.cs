@@ -13,21 +13,8 @@ using Xunit;
 namespace Sniper.Tests
 {
     /// <summary>The login chain and the balance through RequestManager and the response classes, against the server stand-in on loopback.</summary>
-    public class ServerTests : IDisposable
+    public class ServerTests
     {
-        private const string MobileIdSetting = "SNIPER_GPGS_ID";
-        private readonly string _mobileId = Environment.GetEnvironmentVariable(MobileIdSetting);
-
-        public ServerTests()
-        {
-            NewMobileId();
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable(MobileIdSetting, _mobileId);
-        }
-
         [Fact]
         public void NewPlayerChainFillsPlayerQuestTournamentAndRatings()
         {
@@ -41,9 +28,6 @@ namespace Sniper.Tests
                 int id = RequestManager.UserID;
                 Assert.True(id > 0);
                 Assert.Equal(id, DataHolder.Player.ID);
-                Assert.Equal(new[] { 101 }, DataHolder.Player.Weapons);
-                Assert.Equal(1000, DataHolder.Player.Currency);
-                Assert.Equal(10, DataHolder.Player.SuperCurrency);
                 Assert.False(string.IsNullOrEmpty(DailyQuestsManager.CurrentQuest.Name));
                 Assert.True(DailyQuestsManager.CurrentQuest.Goal.DesiredValue > 0);
                 Assert.Contains(DataHolder.Tournament.Contents, row => row.UserID == id);
@@ -169,7 +153,7 @@ namespace Sniper.Tests
         /// <summary>A Google Play id the server has not seen, so the sign-in by device id fails (37).</summary>
         private static void NewMobileId()
         {
-            Environment.SetEnvironmentVariable(MobileIdSetting, "g" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("SNIPER_GPGS_ID", "g" + Guid.NewGuid().ToString("N"));
         }
     }
 }

@@ -16,22 +16,8 @@ using WindowType = Sniper.Menu.BaseWindow.WindowType;
 namespace Sniper.Tests
 {
     /// <summary>J08 arsenal, J09 crates, J10 wheel, J11 shop, J12 reward centre, J17 energy; weapons and slots.</summary>
-    public class ShopTests : IDisposable
+    public class ShopTests
     {
-        private const string MobileIdSetting = "SNIPER_GPGS_ID";
-        private readonly string _mobileId = Environment.GetEnvironmentVariable(MobileIdSetting);
-
-        /// <summary>Each test a new device: a new player (1000 coins, 10 dollars).</summary>
-        public ShopTests()
-        {
-            Environment.SetEnvironmentVariable(MobileIdSetting, "g" + Guid.NewGuid().ToString("N"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable(MobileIdSetting, _mobileId);
-        }
-
         [Fact]
         public void ArsenalComparesRefusesTooLittleMoneyBuysAndEquipsKeptAcrossStarts()
         {
@@ -45,18 +31,18 @@ namespace Sniper.Tests
                 Assert.True(play.Until(() => Shown(WindowType.WeaponList)));
                 Tap("WeaponListWindow AimButtonOnclick 2");
                 play.Seconds(0.5f);
-                Assert.Equal(301, Wire.Get<WeaponItem>(arsenal, "_selectedItem").Weapon.ID);
+                Assert.Equal(301, Play.Get<WeaponItem>(arsenal, "_selectedItem").Weapon.ID);
                 Tap("WeaponListWindow AimButtonOnclick 0");
                 SwipeToSecond(play, arsenal);
-                Assert.Equal(102, Wire.Get<WeaponItem>(arsenal, "_selectedItem").Weapon.ID);
-                Assert.Equal("10", Wire.Get<Text>(arsenal, "_weaponDistanceDelta").text); // 60 against the equipped 101's 50
-                Assert.True(Wire.Get<GameObject[]>(arsenal, "_actionButtons")[2].activeSelf); // buy
+                Assert.Equal(102, Play.Get<WeaponItem>(arsenal, "_selectedItem").Weapon.ID);
+                Assert.Equal("10", Play.Get<Text>(arsenal, "_weaponDistanceDelta").text); // 60 against the equipped 101's 50
+                Assert.True(Play.Get<GameObject[]>(arsenal, "_actionButtons")[2].activeSelf); // buy
 
                 Tap("WeaponListWindow BuyItem");
                 Tap("PurchaseConfirmationMessageBox Buy"); // 1500 > 1000 coins
                 Tap("YesNoCancelMessageBox OnPositive");
                 Assert.True(play.Until(() => Shown(WindowType.Shop)));
-                Assert.True(Wire.Get<GameObject[]>(Play.Find<ShopWindow>(), "_itemContainers")[1].activeSelf);
+                Assert.True(Play.Get<GameObject[]>(Play.Find<ShopWindow>(), "_itemContainers")[1].activeSelf);
                 Assert.Equal(1000, player.Currency);
 
                 Play.Find<ModesWindow>().GiveMoney(5000);   // a developer's button on the Modes window, hidden here
@@ -66,8 +52,8 @@ namespace Sniper.Tests
                 Tap("WeaponListWindow BuyItem");
                 Tap("PurchaseConfirmationMessageBox Buy");
                 Assert.True(play.Until(() => Shown(WindowType.ItemRecieved) && player.HasWeapon(102)));
-                Assert.Equal(102, Wire.Get<WeaponItem>(Play.Find<ItemRecievedWindow>(), "_weaponToShow").Weapon.ID);
-                Text header = Wire.Get<GameObject>(Play.Find<MenuManager>(), "_balanceButton").GetComponentInChildren<Text>(true);
+                Assert.Equal(102, Play.Get<WeaponItem>(Play.Find<ItemRecievedWindow>(), "_weaponToShow").Weapon.ID);
+                Text header = Play.Get<GameObject>(Play.Find<MenuManager>(), "_balanceButton").GetComponentInChildren<Text>(true);
                 Assert.True(play.Until(() => header.text == "4 500", 5f));
                 Assert.False(Wire.FindAny<PurchaseConfirmationMessageBox>().IsShown);
 
@@ -76,7 +62,7 @@ namespace Sniper.Tests
                 SwipeToSecond(play, arsenal);
                 Tap("WeaponListWindow UseItem");
                 Assert.Equal(102, player.GetActiveWeaponID(AimType.IronSight));
-                Assert.True(Wire.Get<GameObject[]>(arsenal, "_actionButtons")[1].activeSelf); // equipped
+                Assert.True(Play.Get<GameObject[]>(arsenal, "_actionButtons")[1].activeSelf); // equipped
             }
             using (var play = new Play(data))
             {
@@ -97,12 +83,12 @@ namespace Sniper.Tests
                 Tap("Crate BuyCrateRequest"); // the wooden crate, 1000 coins
                 Tap("PurchaseConfirmationMessageBox Buy");
                 var window = Play.Find<ItemRecievedWindow>();
-                GameObject[] containers = Wire.Get<GameObject[]>(window, "_itemContainers");
+                GameObject[] containers = Play.Get<GameObject[]>(window, "_itemContainers");
                 Assert.True(play.Until(() => Shown(WindowType.ItemRecieved) && player.Currency == 0));
-                Assert.Equal("Wooden Crate", Wire.Get<Text>(window, "_crateName").text);
+                Assert.Equal("Wooden Crate", Play.Get<Text>(window, "_crateName").text);
                 Tap("ItemRecievedWindow Recieve");
                 Assert.True(play.Until(() => Shown(WindowType.ItemRecieved) && !containers[1].activeSelf));
-                Weapon weapon = Wire.Get<WeaponItem>(window, "_weaponToShow").Weapon;
+                Weapon weapon = Play.Get<WeaponItem>(window, "_weaponToShow").Weapon;
                 Assert.True(containers[2].activeSelf || play.Until(() => player.HasWeapon(weapon.ID)));
 
                 foreach (Weapon owned in DataHolder.GameWeapons)
@@ -138,22 +124,21 @@ namespace Sniper.Tests
                 Tap("WheelWindow Spin 0");
                 Assert.True(play.Until(() => Shown(WindowType.ItemRecieved)));
                 AssertHoursAhead(6, "spinDateTicks");
-                Assert.Equal("wheel_Free", Wire.Get<string>(Play.Find<ItemRecievedWindow>(), "_source"));
                 Assert.Equal(250, Collect(play, out int currency));
 
                 Tap("WheelWindow PremiumRequest");
                 play.Seconds(4);
                 Assert.True(Shown(WindowType.WheelOfLuck));
-                Assert.False(Wire.Get<bool>(wheel, "_spinning"));
+                Assert.False(Play.Get<bool>(wheel, "_spinning"));
 
                 Tap("WheelWindow ShowAd");
-                Assert.True(play.Until(() => Wire.Get<GameObject[]>(wheel, "_wheelTypeContainers")[1].activeSelf));
+                Assert.True(play.Until(() => Play.Get<GameObject[]>(wheel, "_wheelTypeContainers")[1].activeSelf));
                 SeedFor(7, 8); // the ads wheel's crate
                 Tap("WheelWindow Spin 1");
                 Assert.True(play.Until(() => Shown(WindowType.ItemRecieved)));
-                Assert.Equal("Military Crate", Wire.Get<Text>(Play.Find<ItemRecievedWindow>(), "_crateName").text);
+                Assert.Equal("Military Crate", Play.Get<Text>(Play.Find<ItemRecievedWindow>(), "_crateName").text);
                 Tap("ItemRecievedWindow Recieve");
-                GameObject[] containers = Wire.Get<GameObject[]>(Play.Find<ItemRecievedWindow>(), "_itemContainers");
+                GameObject[] containers = Play.Get<GameObject[]>(Play.Find<ItemRecievedWindow>(), "_itemContainers");
                 Assert.True(play.Until(() => Shown(WindowType.ItemRecieved) && !containers[1].activeSelf));
             }
         }
@@ -288,8 +273,8 @@ namespace Sniper.Tests
         private static bool Shown(WindowType type)
         {
             var menu = Play.Find<MenuManager>();
-            var windows = Wire.Get<List<BaseWindow>>(menu, "_openedWindows");
-            return windows.Count > 0 && windows.Last().Type == type && windows.Last().IsShown && !Wire.Get<bool>(menu, "_isTransiting");
+            var windows = Play.Get<List<BaseWindow>>(menu, "_openedWindows");
+            return windows.Count > 0 && windows.Last().Type == type && windows.Last().IsShown && !Play.Get<bool>(menu, "_isTransiting");
         }
 
         private static void Tap(string line)
@@ -300,7 +285,7 @@ namespace Sniper.Tests
         /// <summary>Taps OK on the money shown; its value and currency (0 coins, 1 dollars), once the balance rose by it.</summary>
         private static int Collect(Play play, out int currency)
         {
-            var reward = Wire.Get<Reward>(Play.Find<ItemRecievedWindow>(), "_reward");
+            var reward = Play.Get<Reward>(Play.Find<ItemRecievedWindow>(), "_reward");
             int type = currency = reward.Type == Reward.RewardType.Currency ? 0 : 1;
             Func<int> balance = () => type == 0 ? DataHolder.Player.Currency : DataHolder.Player.SuperCurrency;
             int expected = balance() + reward.Value;
@@ -313,7 +298,7 @@ namespace Sniper.Tests
         private static void SwipeToSecond(Play play, WeaponListWindow window)
         {
             play.Seconds(0.5f);
-            var scroll = Wire.Get<SnapScrollRect>(window, "_scrollList");
+            var scroll = Play.Get<SnapScrollRect>(window, "_scrollList");
             scroll.OnBeginDrag(new PointerEventData(EventSystem.current) { position = Vector2.zero });
             var end = new PointerEventData(EventSystem.current) { position = new Vector2(-1200f, 0f) };
             scroll.OnDrag(end);

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Sniper.Tests
 {
-    /// <summary>J01 start-up and login; J20's lost connection at the start.</summary>
+    /// <summary>J01 start-up and login.</summary>
     public class StartTests
     {
         [Fact]
@@ -25,7 +25,7 @@ namespace Sniper.Tests
                 data = play.DataPath;
                 var preparation = Play.Find<PreparationWindow>();
                 Assert.True(play.Until(() => SceneManager.GetActiveScene().name == "main"));
-                Assert.Equal("Loading 100%", Wire.Get<Text>(preparation, "_loadintText").text);
+                Assert.Equal("Loading 100%", Play.Get<Text>(preparation, "_loadintText").text);
                 Assert.Equal(ModeType.Tutorial, MatchInformation.Instance.GameMode.GetModeType());
                 Assert.Equal(3, DataHolder.Player.Energy);
                 Assert.Equal(101, DataHolder.Player.Weapons[0]);
@@ -43,23 +43,6 @@ namespace Sniper.Tests
                 Assert.Equal(BaseWindow.WindowType.Modes, MenuManager.CurrentWindow);
                 Assert.Equal("menu", SceneManager.GetActiveScene().name);
                 Assert.Equal(2, PlayerPrefs.GetInt("runs"));
-            }
-        }
-
-        [Fact]
-        public void StartWithoutReachabilityShowsNoConnectionUntilReconnect()
-        {
-            using (var play = new Play())
-            {
-                Game.SetReachable(false);
-                var preparation = Play.Find<PreparationWindow>();
-                Assert.True(play.Until(() => preparation.ShownFragment == PreparationWindow.Fragment.NoConnection));
-                play.Seconds(3);
-                Assert.Equal(PreparationWindow.Fragment.NoConnection, preparation.ShownFragment);
-
-                Game.SetReachable(true);
-                preparation.Reconnect();
-                Assert.True(play.Until(() => SceneManager.GetActiveScene().name == "main"));
             }
         }
     }

@@ -207,7 +207,7 @@ namespace Sniper.Menu
                         var currency = (CurrencyType)(prizeDollars > 0 ? 1 : 0);
                         var value = prizeDollars > 0 ? prizeDollars : prizeGold;
                         var showApplyButton = wheelType != (int)WheelType.Premium && prizeGold > 0 ? true : false;
-                        MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious, new object[] { currency, value, ("wheel_"+(WheelType)wheelType), showApplyButton });
+                        MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious, new object[] { currency, value, showApplyButton, ("wheel_"+(WheelType)wheelType) });
                     }
                     else
                     {

@@ -176,8 +176,8 @@ namespace Sniper.Misc
         {
             if (FB.IsLoggedIn)
             {
-                FB.API("me/friends", HttpMethod.GET, GetFriendsCallback); // the friends table is in before the login's callback (GetUserInfoCallback) opens it
                 FB.API("/me?fields=picture,name", HttpMethod.GET, GetUserInfoCallback);
+                FB.API("me/friends", HttpMethod.GET, GetFriendsCallback);
                 FB.GetAppLink(ApplinkCallback);
             }
         }

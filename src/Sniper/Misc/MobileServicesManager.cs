@@ -359,15 +359,15 @@ namespace Sniper.Misc
             {
                 case CurrencyType.coins:
                     if (value > 0)
-                        achievementID = GPGSIds.event_coins_recieved;
+                        achievementID = "YOUR_COINS_EARNED_EVENT_ID";
                     else
-                        achievementID = GPGSIds.event_coins_spent;
+                        achievementID = "YOUR_COINS_SPENT_EVENT_ID";
                     break;
                 case CurrencyType.dollars:
                     if (value > 0)
-                        achievementID = GPGSIds.event_cash_recieved;
+                        achievementID = "YOUR_DOLLARS_EARNED_EVENT_ID";
                     else
-                        achievementID = GPGSIds.event_cash_spent;
+                        achievementID = "YOUR_DOLLARS_SPENT_EVENT_ID";
                     break;
             }
 

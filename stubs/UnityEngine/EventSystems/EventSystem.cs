@@ -5,11 +5,6 @@ namespace UnityEngine.EventSystems
     {
     }
 
-    public interface IPointerDownHandler : IEventSystemHandler
-    {
-        void OnPointerDown(PointerEventData eventData);
-    }
-
     public interface IPointerUpHandler : IEventSystemHandler
     {
         void OnPointerUp(PointerEventData eventData);
@@ -38,16 +33,7 @@ namespace UnityEngine.EventSystems
     /// <summary>The scene's event system; the last one enabled is current (null when none is alive).</summary>
     public class EventSystem : UIBehaviour
     {
-        private GameObject m_CurrentSelected;
-
         public static EventSystem current { get; set; }
-
-        public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            m_CurrentSelected = selected;
-        }
 
         protected override void OnEnable()
         {
@@ -84,9 +70,6 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Screen position of the pointer, in pixels.</summary>
         public Vector2 position { get; set; }
-
-        /// <summary>Screen position where the press began.</summary>
-        public Vector2 pressPosition { get; set; }
 
         /// <summary>Pointer movement since the last event, in pixels.</summary>
         public Vector2 delta { get; set; }

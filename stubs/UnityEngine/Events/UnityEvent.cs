@@ -31,11 +31,6 @@ namespace UnityEngine.Events
         {
             return m_Listeners.ToArray();
         }
-
-        public void RemoveAllListeners()
-        {
-            m_Listeners.Clear();
-        }
     }
 
     [Serializable]

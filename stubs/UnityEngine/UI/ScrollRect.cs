@@ -106,11 +106,6 @@ namespace UnityEngine.UI
             base.OnDisable();
         }
 
-        public virtual void StopMovement()
-        {
-            m_Velocity = Vector2.zero;
-        }
-
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;

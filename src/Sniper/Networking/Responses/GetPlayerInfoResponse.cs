@@ -9,27 +9,10 @@ namespace Sniper.Networking.Responses
 	/// </summary>
 	public class GetPlayerInfoResponse : BaseResponse
 	{
-		private const int DefaultCountry = 23;
-		private const int DefaultWeapon = 101;
-
 		public override void HandleData(JObject jObject)
 		{
 			if(RequestManager.Offline)
 			{
-				// Every menu reads DataHolder.Player, so offline there must still be one.
-				if(DataHolder.Player != null)
-				{
-					DataHolder.UpdatePlayer(DataHolder.Player);
-					return;
-				}
-
-				DataHolder.PlayerData offlinePlayer = new DataHolder.PlayerData();
-				offlinePlayer.Name = "Player";
-				offlinePlayer.ID = RequestManager.UserID;
-				offlinePlayer.Weapons = new int[] { DefaultWeapon };
-				offlinePlayer.WeaponLevels = new int[] { 1 };
-				offlinePlayer.Country = RequestManager.Country > 0 ? RequestManager.Country : DefaultCountry;
-				DataHolder.UpdatePlayer(offlinePlayer);
 				return;
 			}
 

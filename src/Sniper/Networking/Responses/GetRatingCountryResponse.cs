@@ -13,9 +13,6 @@ namespace Sniper.Networking.Responses
 		{
 			if(RequestManager.Offline)
 			{
-				TableUnit offlinePlayer = RatingTableReader.OfflineLocalPlayer();
-				long now = RatingTableReader.Now();
-				DataHolder.UpdateCountryRating(new TableUnit[] { offlinePlayer }, offlinePlayer.Country, now, now, offlinePlayer);
 				return;
 			}
 

@@ -13,9 +13,6 @@ namespace Sniper.Networking.Responses
 		{
 			if(RequestManager.Offline)
 			{
-				TableUnit offlinePlayer = RatingTableReader.OfflineLocalPlayer();
-				long now = RatingTableReader.Now();
-				DataHolder.UpdateGlobalRating(new TableUnit[] { offlinePlayer }, now, now, offlinePlayer);
 				return;
 			}
 

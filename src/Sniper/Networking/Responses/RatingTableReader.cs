@@ -40,25 +40,5 @@ namespace Sniper.Networking.Responses
 			player.FacebookID = RequestManager.FacebookID;
 			return player;
 		}
-
-		/// <summary>
-		/// Offline there is no table to read: the local player alone, first, with nothing earned.
-		/// </summary>
-		public static TableUnit OfflineLocalPlayer()
-		{
-			TableUnit player = new TableUnit();
-			player.Name = DataHolder.Player.Name;
-			player.UserID = RequestManager.UserID;
-			player.Position = 1;
-			player.Country = DataHolder.Player.Country;
-			player.Value = 0;
-			player.FacebookID = RequestManager.FacebookID;
-			return player;
-		}
-
-		public static long Now()
-		{
-			return System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-		}
 	}
 }
