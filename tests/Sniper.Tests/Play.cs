@@ -54,15 +54,7 @@ namespace Sniper.Tests
         /// <summary>The value of the named field (of the object's type or a base type, public or not).</summary>
         public static T Get<T>(object target, string field)
         {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    return (T)info.GetValue(target);
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
+            return (T)Wire.Find(target.GetType(), field).GetValue(target);
         }
 
         public void Dispose()
