@@ -61,6 +61,12 @@ namespace GoogleMobileAds.Api
             return _loaded;
         }
 
+        /// <summary>Frees the ad: it is no longer loaded.</summary>
+        public void Destroy()
+        {
+            _loaded = false;
+        }
+
         /// <summary>Shows the loaded ad once; OnAdClosed is raised on a later frame.</summary>
         public void Show()
         {

@@ -31,6 +31,10 @@ namespace Sniper.Misc
         void PreloadInter()
         {
             string interID = _admobInterID;
+            if (_interstitial != null)
+            {
+                _interstitial.Destroy();
+            }
             _interstitial = new InterstitialAd(interID);
             AdRequest request = new AdRequest.Builder()
             .AddTestDevice("TEST_DEVICE_ID")

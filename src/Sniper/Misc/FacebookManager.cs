@@ -40,7 +40,7 @@ namespace Sniper.Misc
             if (!FB.IsInitialized)
             {
                 Instance = this;
-                FB.Init();
+                FB.Init(InitCallback, OnHideUnity);
             }
             else
             {

@@ -28,7 +28,7 @@ namespace Sniper.Misc
             }
 
             Debug.LogWarning("Country " + id + " not found.");
-            return new Texture2D(4, 4);
+            return _loadedFlags[id] = new Texture2D(4, 4);
         }
     }
 }

@@ -128,6 +128,7 @@ namespace Sniper.Misc
             {
                 achievementView.Init(null, achievement.Name, achievement.Description, isComplete, achievement.Id);
             }
+            www.Dispose();
         }
 
         #endregion
@@ -239,6 +240,7 @@ namespace Sniper.Misc
                         OpenNativeAchievementsWindow();
                     }
                 });
+                return;
             }
             PlayGamesPlatform.Instance.ShowAchievementsUI((UIStatus status) =>
                 {
@@ -255,7 +257,7 @@ namespace Sniper.Misc
             }
             else
             {
-                if (!PlayGamesPlatform.Instance.GetAchievement(target).IsUnlocked)
+                if (!IsAchievementUnlocked(target))
                 {
                     int steps = CommonUtils.GetAchievementSteps(target);
                     int currentProgress = PlayerPrefs.GetInt(Globals.AchievementKey + target + "_steps", 0);
@@ -294,7 +296,7 @@ namespace Sniper.Misc
             }
             else
             {
-                if (!PlayGamesPlatform.Instance.GetAchievement(target).IsUnlocked)
+                if (!IsAchievementUnlocked(target))
                 {
                     PlayGamesPlatform.Instance.UnlockAchievement(target, (bool success) =>
                         {
