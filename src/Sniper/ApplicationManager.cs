@@ -55,6 +55,11 @@ namespace Sniper
         /// to pick the scene loader.
         /// </summary>
         private static bool _AI;
+        /// <summary>
+        /// What the last Connect asked for, so OnConnectedToMaster takes the bot room as Connect
+        /// would have.
+        /// </summary>
+        private static bool _withBot;
         [SerializeField]
         private GameObject _matchInformationPrefab;
 
@@ -242,6 +247,7 @@ namespace Sniper
             {
                 ApplicationManager._AI = false;
                 _waitingForFriend = false;
+                _withBot = withBot;
                 ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
                 // These properties go on the local Photon player before any room is joined, so the
                 // opponent can read them in GoToMainScene. The avatar is sent as PNG bytes.
@@ -256,7 +262,7 @@ namespace Sniper
                 PhotonNetwork.player.SetCustomProperties(hashtable, null, false);
                 PhotonNetwork.playerName = DataHolder.Player.Name;
                 // The flag is set before connecting, so that OnConnectedToMaster will carry on
-                // into JoinRandomRoom.
+                // into the bot room or JoinRandomRoom.
                 ApplicationManager._isConnecting = true;
                 if (PhotonNetwork.connected)
                 {
@@ -385,14 +391,15 @@ namespace Sniper
             // when the room holds two players.
             _waitingForFriend = true;
             _isConnecting = true;
-            // The lobby shows the pairing and then loads the match, so the room is joined once it is up.
+            // The lobby shows the pairing and then loads the match, so the room is joined once it is up
+            // and the client is connected.
             MenuManager.ShowWindow(BaseWindow.WindowType.Lobby, MenuManager.WindowShowMode.HidePrevious, null);
             Instance.StartCoroutine(Instance.JoinRoomInLobby(roomName));
         }
 
         private IEnumerator JoinRoomInLobby(string roomName)
         {
-            while (MenuManager.CurrentWindow != BaseWindow.WindowType.Lobby)
+            while (MenuManager.CurrentWindow != BaseWindow.WindowType.Lobby || !PhotonNetwork.connected)
             {
                 yield return null;
             }
@@ -514,14 +521,21 @@ namespace Sniper
         }
 
         /// <summary>
-        /// Reached after ConnectUsingSettings. Random matchmaking continues here only when Connect
-        /// or a friend flow set _isConnecting.
+        /// Reached after ConnectUsingSettings. Matchmaking continues here only when Connect set
+        /// _isConnecting; a friend's room is joined by JoinRoomInLobby once connected.
         /// </summary>
         public override void OnConnectedToMaster()
         {
             Debug.Log("connected to master");
-            if (ApplicationManager._isConnecting)
+            if (ApplicationManager._isConnecting && !_waitingForFriend)
             {
+                if (_withBot || PlayerStats.Matches < 3)
+                {
+                    // Connected now, Connect creates the closed bot room itself.
+                    _isConnecting = false;
+                    Connect(_withBot);
+                    return;
+                }
                 ExitGames.Client.Photon.Hashtable customRoomProperties = new ExitGames.Client.Photon.Hashtable();
                 customRoomProperties.Add("level", MatchInformation.Instance.MultiplayerLevel.ID);
                 PhotonNetwork.JoinRandomRoom(customRoomProperties, 2);

@@ -29,6 +29,11 @@ namespace Sniper.Tests
             {
                 int coins = DataHolder.Player.Currency, exp = DataHolder.Player.Experience;
                 Level level = PickLevel(play, 1);
+                PhotonNetwork.Disconnect();   // the search starts while the client connects again: a new player still gets the closed bot room
+                StandIn.Frame();
+                ApplicationManager.Connect();
+                Assert.True(play.Until(() => PhotonNetwork.inRoom, 5f));
+                Assert.False(PhotonNetwork.room.IsOpen);
                 Assert.True(play.Until(() => SceneManager.GetActiveScene().name == "main", 40f));
                 Assert.Equal(coins - level.Fee, DataHolder.Player.Currency);
                 Assert.True(MatchInformation.Instance.Players[1].IsAI);
@@ -151,6 +156,22 @@ namespace Sniper.Tests
                 int coins = DataHolder.Player.Currency;
                 PlayMoves(play, () => ShootAt(0.5f, 0.5f));
                 Assert.True(play.Until(() => DataHolder.Player.Currency == coins + 2 * MatchInformation.Instance.MultiplayerLevel.Fee, 20f));
+            }
+        }
+
+        [Fact]
+        public void FriendsChallengeTakenWhileTheClientConnectsJoinsTheFriendsRoom()
+        {
+            using (var play = ToModes())
+            {
+                PhotonPlayer friend = PhotonStandIn.OpenRoom("200000000000002", new RoomOptions { IsVisible = false, MaxPlayers = 2 }, "Friend", Rival());
+                PhotonNetwork.Disconnect();
+                StandIn.Frame();   // OnDisconnectedFromPhoton: CancelConnect connects again
+                ApplicationManager.ConnectToFriendGame("{\"roomId\":\"200000000000002\",\"level\":1}");
+                Assert.True(play.Until(() => PhotonNetwork.inRoom, 5f));
+                Assert.Equal("200000000000002", PhotonNetwork.room.Name);
+                Assert.True(play.Until(() => SceneManager.GetActiveScene().name == "main", 20f));
+                Assert.Contains(MatchInformation.Instance.Players, p => p.AssosiatedPhotonPlayer == friend);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Host;
 using Sniper.Entity;
@@ -75,6 +76,29 @@ namespace Sniper.Tests
                 Assert.Equal(newId, DataHolder.Player.ID);
                 Assert.Contains(DataHolder.Tournament.Contents, row => row.UserID == newId);
             }
+
+            // For a while the server cannot save its players and answers each call with an internal error (500): the sign-in,
+            // by the known device id and then by the stored id (an unknown device), waits for it and keeps the account.
+            string file = Path.Combine(data, "gameserver.json");
+            foreach (bool knownDevice in new[] { true, false })
+            {
+                if (!knownDevice)
+                {
+                    NewMobileId();
+                }
+                using (var play = new Play(data))
+                {
+                    int stored = RequestManager.UserID;
+                    var seen = Record();
+                    NetworkingObserver.Subscribe(NetworkingEvent.VersionVerified, (type, args) => { File.Delete(file); Directory.CreateDirectory(file); });
+                    Assert.True(play.Until(() => seen.Contains(NetworkingEvent.VersionVerified)));
+                    play.Seconds(5);
+                    Directory.Delete(file);
+                    Assert.True(play.Until(() => seen.Contains(NetworkingEvent.PlayerInfoReceived)));
+                    Assert.Equal(stored, RequestManager.UserID);
+                    Assert.Equal(stored, DataHolder.Player.ID);
+                }
+            }
         }
 
         [Fact]
@@ -107,6 +131,9 @@ namespace Sniper.Tests
         {
             using (var play = new Play())
             {
+                NetworkingObserver.NetworkEventHandler once = null;   // a handler that takes itself off as its event comes, before RequestManager's
+                once = (type, args) => NetworkingObserver.Unsubscribe(once);
+                NetworkingObserver.Subscribe(NetworkingEvent.WeaponReceived, once);
                 Assert.True(play.Until(() => DataHolder.Player != null));
                 var sent = new List<object[]>();
                 NetworkingObserver.Subscribe(NetworkingEvent.Mock, (type, args) =>

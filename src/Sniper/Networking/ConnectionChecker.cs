@@ -57,6 +57,7 @@ namespace Sniper.Networking
             yield return www;
 
             InternetAvailable = string.IsNullOrEmpty(www.error);
+            www.Dispose();
             onComplete(InternetAvailable);
         }
 
@@ -68,6 +69,7 @@ namespace Sniper.Networking
                 yield return www;
 
                 InternetAvailable = string.IsNullOrEmpty(www.error);
+                www.Dispose();
 
                 yield return new WaitForSeconds(1f);
 

@@ -66,7 +66,7 @@ namespace Sniper.Networking
 
             if (_instance._events.ContainsKey(eventType))
             {
-                foreach (var item in _instance._events[eventType])
+                foreach (var item in new List<NetworkEventHandler>(_instance._events[eventType]))
                 {
                     item(requestType, args);
                 }
@@ -84,7 +84,7 @@ namespace Sniper.Networking
             {
                 foreach (var type in requests.Keys)
                 {
-                    foreach (var handler in _instance._events[eventType])
+                    foreach (var handler in new List<NetworkEventHandler>(_instance._events[eventType]))
                     {
                         handler(type, requests[type]);
                     }

@@ -179,6 +179,10 @@ namespace Sniper.Networking
 						{
 							NetworkingObserver.Dispatch(NetworkingEvent.AuthenticationFailed, RequestType.RegistrationOrAuth, true);
 						}
+						else
+						{
+							_instance.StartCoroutine(_instance.RetryRequest(request)); // the server failed: asked again, as a lost answer is
+						}
 					};
 					request.Response.OnCompleteNoError = () =>
 					{
@@ -221,6 +225,11 @@ namespace Sniper.Networking
 						request.Response = new AuthResponse();
 						request.Response.OnCompleteWithError = (error) =>
 						{
+							if(error.Error != ResponseException.ErrorCode.NoSuchWeaponOrUser)
+							{
+								_instance.StartCoroutine(_instance.RetryRequest(request)); // the account may well be there: asked again
+								return;
+							}
 							UserID = -1;
 							PlayerPrefs.SetInt("tournamentRegComplete", 0); // the account registered next is not in the tournament yet
 							NetworkingObserver.Dispatch(NetworkingEvent.AuthenticationFailed, RequestType.RegistrationOrAuth, true);
@@ -487,6 +496,12 @@ namespace Sniper.Networking
 					}
 				}
 			}
+		}
+
+		private IEnumerator RetryRequest(Request request)
+		{
+			yield return new WaitForSeconds(3.0f);
+			StartCoroutine(ProcessRequest(request));
 		}
 	}
 }

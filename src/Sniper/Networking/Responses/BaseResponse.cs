@@ -49,6 +49,11 @@ namespace Sniper.Networking.Responses
 			catch(Exception exeption)
 			{
 				Debug.LogError(exeption + ", raw response: " + data);
+
+				if(OnCompleteWithError != null)
+				{
+					OnCompleteWithError(new ResponseException(ResponseException.ErrorCode.InternalServerError)); // an answer that could not be read
+				}
 			}
 
 			if(OnCompleteNoError != null && !processingComplete)
