@@ -61,11 +61,14 @@ namespace Sniper.Tests
                 int coins = DataHolder.Player.Currency;
                 Level level = PickLevel(play, 1);
                 Assert.True(play.Until(() => PhotonNetwork.inRoom, 5f));
-                PhotonStandIn.JoinOpponent("Rival", Rival());
+                var rival = Rival();
+                rival.Add("avatar", new Texture2D(8, 8).EncodeToPNG());     // the opponent's device sends its avatar
+                PhotonStandIn.JoinOpponent("Rival", rival);
                 Assert.True(play.Until(() => MatchController.CanShoot, 60f));
                 Assert.True(MainSceneManager.Online);
                 Assert.Equal(PhotonNetwork.room.MasterClientId, MatchController.ActivePlayerID);
                 Assert.Equal("Rival", Play.Get<Text>(Play.Find<UIController>(), "_enemyPlayerName").text);
+                Assert.Equal(8, Play.Get<Image>(Play.Find<UIController>(), "_enemyAvatar").sprite.texture.width);
 
                 // Misses and time-outs give 0 : 0; the shoot-off scores the distance from the bull's-eye: 0.1 off gives 9.
                 var shots = Record();

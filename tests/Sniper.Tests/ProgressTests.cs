@@ -13,7 +13,9 @@ using Sniper.Entity;
 using Sniper.Menu;
 using Sniper.Menu.CustomUI;
 using Sniper.Misc;
+using Sniper.Networking;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -148,10 +150,38 @@ namespace Sniper.Tests
         }
 
         [Fact]
+        public void RatingsOpenedBeforeTheGlobalTableCameInShowTheOtherTables()
+        {
+            using (var play = new Play(prefs: "{\"runs\": 1, \"energy\": 3}"))
+            {
+                bool globalAnswered = false;
+                NetworkingObserver.Subscribe(NetworkingEvent.GlobalRatingRequestCompleted, (type, args) => globalAnswered = true);
+                Assert.True(play.Until(() => DataHolder.Tournament != null));
+                Game.SetReachable(false);   // the network drops for a moment: the global table's request fails
+                Assert.True(play.Until(() => globalAnswered, 2f));
+                Game.SetReachable(true);
+                Assert.True(play.Until(() => Play.Find<ModesWindow>().IsShown));
+                Assert.Null(DataHolder.GlobalRating);
+
+                var rating = Play.Find<RatingWindow>();
+                Play.Find<ModesWindow>().OnTournamentClick();
+                Assert.True(play.Until(() => rating.IsShown));
+                play.Seconds(2);
+                rating.ChangeRatingView(0);
+                Assert.Equal("Tournament", Text(rating, "_tableDescription"));
+            }
+        }
+
+        [Fact]
         public void RatingTablesGoByPlaceAndTheFriendsTableByExperienceWithThePlayerInIt()
         {
             using (var play = StartAtModes())
             {
+                Play.Find<MenuManager>().FBLogin();     // the friends tab needs a login (its friends: none)
+                var reward = Play.Find<YesNoCancelMessageBox>();
+                Assert.True(play.Until(() => reward.IsShown));
+                reward.OnPositive();
+                play.Seconds(3);    // its balance and its friends come in
                 DataHolder.UpdateGlobalRating(new[] { Unit("B", 2), Unit("C", 3), Unit("A", 1) }, 0, 0, Unit("B", 2));
                 Assert.Equal("ABC", string.Concat(DataHolder.GlobalRating.Contents.Select(unit => unit.Name)));
 
@@ -166,6 +196,16 @@ namespace Sniper.Tests
                 Assert.Equal(new[] { "Friend", DataHolder.Player.Name }, rows.Select(row => row.Name));
                 Assert.Equal(new[] { 300, 0 }, rows.Select(row => row.Value));
                 Assert.Equal(new[] { 1, 2 }, rows.Select(row => row.Position));
+
+                var rating = Play.Find<RatingWindow>();
+                Play.Find<ModesWindow>().OnTournamentClick();
+                Assert.True(play.Until(() => rating.IsShown));
+                rating.ChangeRatingView(3);
+                var scroll = Play.Get<ScrollRect>(rating, "_ratingsScrollRect");     // the list pulled down a little
+                scroll.OnBeginDrag(new PointerEventData(EventSystem.current) { position = Vector2.zero });
+                scroll.OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(0f, -60f) });
+                rating.OnRatingScroll(Vector2.zero);    // as the list's onValueChanged calls it
+                Assert.Equal(1f, Play.Get<List<RateLine>>(rating, "_rates")[1].GetComponent<CanvasGroup>().alpha);    // the player's own row stays shown
             }
         }
 

@@ -140,6 +140,13 @@ namespace Sniper.Tests
                 Tap("ItemRecievedWindow Recieve");
                 GameObject[] containers = Play.Get<GameObject[]>(Play.Find<ItemRecievedWindow>(), "_itemContainers");
                 Assert.True(play.Until(() => Shown(WindowType.ItemRecieved) && !containers[1].activeSelf));
+
+                Tap("ItemRecievedWindow Recieve");    // the crate's weapon or money
+                Assert.True(play.Until(() => Shown(WindowType.WheelOfLuck)));
+                Tap("WheelWindow ShowWheel 1");       // the ads wheel's tab again: one ad gave one spin
+                Tap("WheelWindow Spin 1");
+                play.Seconds(4);
+                Assert.True(Shown(WindowType.WheelOfLuck));
             }
         }
 

@@ -331,7 +331,7 @@ namespace Sniper.Menu
 				_enemyPlayerAvatar.sprite = Sprite.Create(profileTexture, new Rect(0, 0, profileTexture.width, profileTexture.height), new Vector2(0.5f, 0.5f));
 
 				//Hack for changing the order of players by their ids
-				MatchInformation.Instance.Players[((MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal) ? 0 : 1)].Avatar = profileTexture;
+				MatchInformation.Instance.Players[((MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal) ? 1 : 0)].Avatar = profileTexture;
 			}
 
 			_enemyPlayerLevel.text = level.ToString();

@@ -113,7 +113,11 @@ namespace Sniper.Menu
                 {
                     MatchInformation.Instance.AdditionalRound = false;
                 }
-                if(MatchInformation.Instance.GameMode.GetModeType() == ModeType.Tutorial &&
+                if (MatchInformation.Instance == null) //no match to return from: the same start as after any other mode
+                {
+                    ShowWindow(BaseWindow.WindowType.Preparation, WindowShowMode.OnTopOfPrevious);
+                }
+                else if(MatchInformation.Instance.GameMode.GetModeType() == ModeType.Tutorial &&
                    (MatchInformation.Instance.GameMode as Tutorial).StartBotGamesAfterTutorial)
                 {
                     ShowWindow(BaseWindow.WindowType.Career, WindowShowMode.HidePrevious, LevelManager.Instance.GetSingleplayerlevel(1));
@@ -452,7 +456,7 @@ namespace Sniper.Menu
             }
             else
             {
-                if (_openedWindows[_openedWindows.Count - 1].CloseSubmenuIfHasAny())
+                if (_openedWindows.Count > 0 && _openedWindows[_openedWindows.Count - 1].CloseSubmenuIfHasAny())
                 {
                     if (_openedWindows[_openedWindows.Count - 1] is ModesWindow)
                     {
@@ -669,11 +673,13 @@ namespace Sniper.Menu
 
         private IEnumerator LoadFBAvatar(string url)
         {
-            WWW www = new WWW(url);
-            yield return www;
-            DataHolder.Player.Avatar = www.texture;
-            _playerAvatar.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
-            _userInfoMessageBox.UpdatePlayerAvatar(_playerAvatar.sprite);
+            using (WWW www = new WWW(url))
+            {
+                yield return www;
+                DataHolder.Player.Avatar = www.texture;
+                _playerAvatar.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+                _userInfoMessageBox.UpdatePlayerAvatar(_playerAvatar.sprite);
+            }
         }
 
         void Update()

@@ -144,7 +144,7 @@ namespace Sniper.Menu
 
 				_independentPlayerRateLine.gameObject.SetActive(false);
 				
-				ChangeRatingView((int) RatingType.Global);
+				if(_ratingType != RatingType.Global) ChangeRatingView((int) RatingType.Global); //the global table itself not in yet: nothing to fall back to
 
 				return;
 			}
@@ -300,7 +300,7 @@ namespace Sniper.Menu
 			
 			if(_scrollablePlayerRateLine != null)
 			{
-				bool over = IsScrollablePlayerLineOverIndependent();
+				bool over = _ratingType == RatingType.FBFriends || IsScrollablePlayerLineOverIndependent(); //the friends table has no pinned line to swap with
 				
 				_scrollablePlayerRateLine.SwitchInvisibility(over);
 				_independentPlayerRateLine.SwitchInvisibility(!over);

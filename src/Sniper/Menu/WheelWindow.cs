@@ -36,6 +36,7 @@ namespace Sniper.Menu
         private Text _premiumPriceText;
         
         private bool _spinning = false;
+        private bool _adSpinAvailable = false;
         private bool _spinAvailable
         {
             get
@@ -155,6 +156,7 @@ namespace Sniper.Menu
         {
             if(result == ShowResult.Finished)
             {
+                _adSpinAvailable = true;
                 ShowWheel((int)WheelType.Ads);
             }
         }
@@ -167,6 +169,7 @@ namespace Sniper.Menu
         {
             if (_spinning) return;
             if (!_spinAvailable && wheelType == (int)WheelType.Free) return; //If not available free spin and clicked this type
+            if (!_adSpinAvailable && wheelType == (int)WheelType.Ads) return; //one ads spin for each ad watched
 
             SoundManager.PlaySound(SoundManager.Sounds.Wheel);
             Closeable = false;
@@ -199,6 +202,7 @@ namespace Sniper.Menu
                             _nextTimeSpinAvailableDateTicks = DateTime.Now.AddHours(Hours).Ticks;
                             break;
                         case WheelType.Ads:
+                            _adSpinAvailable = false;
                             break;
                     }
 
