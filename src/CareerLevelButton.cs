@@ -28,7 +28,8 @@ public class CareerLevelButton : MonoBehaviour
 		_task = LevelManager.Instance.GetSingleplayerlevel(_taskID);
 		DetectState();
 		UpdateView();
-		LeanTween.scale(_aura, Vector3.one * 1.1f, 1).setLoopPingPong();
+		if (!LeanTween.isTweening(_aura))
+			LeanTween.scale(_aura, Vector3.one * 1.1f, 1).setLoopPingPong();
 	}
 
 	private void DetectState()

@@ -57,7 +57,14 @@ namespace Sniper.Tests
                 int energy = DataHolder.Player.Energy, coins = DataHolder.Player.Currency, experience = DataHolder.Player.Experience;
                 Play.Find<ModesWindow>().OnCareerButton();
                 Assert.True(play.Until(() => Play.Find<CareerWindow>().IsShown));
-                Array.Find(UnityEngine.Object.FindObjectsOfType<CareerLevelButton>(), b => Play.Get<int>(b, "_taskID") == 1).ChooseThisLevel();
+                var first = Array.Find(UnityEngine.Object.FindObjectsOfType<CareerLevelButton>(), b => Play.Get<int>(b, "_taskID") == 1);
+                Transform aura = Play.Get<GameObject>(first, "_aura").transform;
+                Play.Find<MenuManager>().CloseTopWindow();
+                Assert.True(play.Until(() => MenuManager.CurrentWindow == BaseWindow.WindowType.Modes && aura.localScale.x > 1.09f));
+                Play.Find<ModesWindow>().OnCareerButton();   // opened again at the top of the aura's pulse
+                Assert.True(play.Until(() => Play.Find<CareerWindow>().IsShown));
+                Assert.True(play.Until(() => aura.localScale.x < 1.05f, 2f));   // it still pulses
+                first.ChooseThisLevel();
                 Assert.Equal("Earn 25-45 points with 5 shots.", Play.Get<Text>(InfoBox(play), "_message").text);
                 InfoBox(play).Play();
                 Assert.Equal(energy - 1, DataHolder.Player.Energy);

@@ -27,6 +27,23 @@ namespace Sniper.Tests
         {
             using (var play = ToModes())
             {
+                var scroll = Play.Get<SnapScrollRect>(Play.Find<MultiplayerLevelsWindow>(), "_scrollRect");
+                for (int open = 0; open < 2; open++)   // swiped to the second level the first time; opened again, the list keeps it
+                {
+                    Assert.Equal("ok", Program.Execute("ModesWindow OnModePicked 0"));
+                    Assert.True(play.Until(() => MenuManager.CurrentWindow == BaseWindow.WindowType.Levels, 3f));
+                    play.Seconds(1);
+                    if (open == 0)
+                    {
+                        Assert.Equal("ok", Program.Execute("SnapScrollRect OnBeginDrag 0 0"));
+                        Assert.Equal("ok", Program.Execute("SnapScrollRect OnDrag -1200 0"));
+                        Assert.Equal("ok", Program.Execute("SnapScrollRect OnEndDrag -1200 0"));
+                        play.Seconds(1);
+                    }
+                    Assert.Equal("Level2", scroll.SelectedElement.name);
+                    Assert.Equal("ok: Escape", Program.Execute("back"));
+                    Assert.True(play.Until(() => Play.Find<ModesWindow>().IsShown));
+                }
                 int coins = DataHolder.Player.Currency, exp = DataHolder.Player.Experience;
                 Level level = PickLevel(play, 1);
                 PhotonNetwork.Disconnect();   // the search starts while the client connects again: a new player still gets the closed bot room

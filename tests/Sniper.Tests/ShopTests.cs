@@ -97,11 +97,13 @@ namespace Sniper.Tests
                 }
                 var crate = Play.Find<CratesWindow>().GetComponentsInChildren<Crate>(true).First(c => c.Name == "Wooden Crate");
                 var drawn = new List<Weapon>();
-                for (int i = 0; i < 20; i++)
+                UnityEngine.Random.InitState(6);
+                for (int i = 0; i < 100; i++)
                 {
                     crate.OpenCrate(drawn.Add);
                 }
                 Assert.DoesNotContain(drawn, w => w.Class == Weapon.WeaponClass.Legendary); // 0% in this crate
+                Assert.InRange(drawn.Count(w => w.Class == Weapon.WeaponClass.Common), 60, 80); // 70%
                 Assert.True(play.Until(() => Shown(WindowType.ItemRecieved) && containers[2].activeSelf));
                 Assert.Contains(Collect(play, out int currency), new[] { (int)drawn[0].Price, (int)drawn[0].Price / 2 });
                 Assert.Equal((int)drawn[0].Currency, currency);

@@ -113,7 +113,7 @@ namespace Sniper.Menu
             _totalMatchesValue.text = PlayerStats.Matches.ToString();
             if (PlayerStats.Wins > 0)
             {
-                _winRateValue.text = ((float)PlayerStats.Wins / PlayerStats.Matches * 100).ToString("###,##") + "%";
+                _winRateValue.text = ((float)PlayerStats.Wins / PlayerStats.Matches * 100).ToString("###,##0") + "%";
             }
             else
             {

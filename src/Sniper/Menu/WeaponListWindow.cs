@@ -126,6 +126,9 @@ namespace Sniper.Menu
             }
 
             _scrollList.Init();
+            _scrollList.OnScrollBeganEvent -= DisableInfoPanel; //once, however often the window opens
+            _scrollList.OnScrollEndedEvent -= EnableInfoPanel;
+            _scrollList.OnSelectedItemChanged -= UpdateInfoPanel;
             _scrollList.OnScrollBeganEvent += DisableInfoPanel;
             _scrollList.OnScrollEndedEvent += EnableInfoPanel;
             _scrollList.OnSelectedItemChanged += UpdateInfoPanel;
@@ -181,6 +184,7 @@ namespace Sniper.Menu
                 if (item.Weapon.ID == weaponID)
                 {
                     AimButtonOnclick((int)item.Weapon.AimType);
+                    _scrollList.SelectItem(_weaponItems.FindAll(other => other.Weapon.AimType == item.Weapon.AimType).IndexOf(item)); //its place in its arsenal
                     break;
                 }
             }

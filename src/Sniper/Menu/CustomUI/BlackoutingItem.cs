@@ -31,6 +31,12 @@ namespace Sniper.Menu.CustomUI
             _fullAlphaPoint = GetComponent<RectTransform>().rect.size.x * 0.2f;
         }
 
+        private void OnDestroy()
+        {
+            if (_parentSnapScroll != null)
+                _parentSnapScroll.OnElementsRepositionedEvent -= OnScroll;
+        }
+
         private void OnScroll()
         {
             if (_prevPos != transform.position)

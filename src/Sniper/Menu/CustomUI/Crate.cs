@@ -59,9 +59,10 @@ namespace Sniper.Menu.CustomUI
             for (int i = 0; i < CrateOptions.Length; i++)
             {
                 percentAmount -= CrateOptions[i];
-                if (rnd >= percentAmount)
+                if (rnd > percentAmount)
                 {
                     colowsToDrop.Add((Weapon.WeaponClass)i);
+                    break;
                 }
 
                 if (percentAmount <= 0)

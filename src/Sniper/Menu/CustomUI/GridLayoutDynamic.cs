@@ -10,11 +10,11 @@ namespace Sniper.Menu.CustomUI
 		
 		public override void CalculateLayoutInputHorizontal()
 		{
-			Vector2 parentSize = transform.root.GetComponent<RectTransform>().rect.size;
+			Vector2 parentSize = rectTransform.rect.size;
 
 			Vector2 childSize = cellSize;
 			if (ChildExpand == ExpandType.Horizontal)
-				childSize.x = (parentSize.x - (padding.left + padding.right + spacing.x * constraintCount)) / constraintCount;
+				childSize.x = (parentSize.x - (padding.left + padding.right + spacing.x * (constraintCount - 1))) / constraintCount;
 			
 			cellSize = childSize;
 			
@@ -23,11 +23,11 @@ namespace Sniper.Menu.CustomUI
 		
 		public override void CalculateLayoutInputVertical()
 		{
-			Vector2 parentSize = transform.root.GetComponent<RectTransform>().rect.size;
+			Vector2 parentSize = rectTransform.rect.size;
 			
 			Vector2 childSize = cellSize;
 			if (ChildExpand == ExpandType.Vertical)
-				childSize.y = (parentSize.y - (padding.top + padding.bottom + spacing.y * constraintCount)) / constraintCount;
+				childSize.y = (parentSize.y - (padding.top + padding.bottom + spacing.y * (constraintCount - 1))) / constraintCount;
 			
 			cellSize = childSize;
 			

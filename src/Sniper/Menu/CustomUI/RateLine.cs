@@ -33,6 +33,7 @@ namespace Sniper.Menu.CustomUI
         private Sprite[] _scoreSprites;
 
         private CanvasGroup _canvasGroup;
+        private Sprite _positionSprite, _countrySprite, _lineSprite; //made by the last Init
 
         public void Init(string name, int score, int position, int countryId, bool isLocalPlayer, bool invisible = false,bool isExperience = false)
         {
@@ -43,7 +44,8 @@ namespace Sniper.Menu.CustomUI
             if (first)
             {
                 var tex = _positionTextures[position - 1];
-                _positionIcon.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                Destroy(_positionSprite);
+                _positionIcon.sprite = _positionSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
             }
             else
             {
@@ -51,7 +53,8 @@ namespace Sniper.Menu.CustomUI
             }
 
             var flag = isLocalPlayer ? FlagLoader.GetFlag(DataHolder.Player.Country) : FlagLoader.GetFlag(countryId);
-            _countryIcon.sprite = Sprite.Create(flag, new Rect(0, 0, flag.width, flag.height), new Vector2(0.5f, 0.5f));
+            Destroy(_countrySprite);
+            _countryIcon.sprite = _countrySprite = Sprite.Create(flag, new Rect(0, 0, flag.width, flag.height), new Vector2(0.5f, 0.5f));
 
             _name.text = name;
             if (isLocalPlayer)
@@ -60,7 +63,8 @@ namespace Sniper.Menu.CustomUI
             _score.text = score.ToString();
 
             var tx = isLocalPlayer ? _stateTextures[1] : _stateTextures[0];
-            GetComponent<Image>().sprite = Sprite.Create(tx, new Rect(0, 0, tx.width, tx.height), new Vector2(0.5f, 0.5f));
+            Destroy(_lineSprite);
+            GetComponent<Image>().sprite = _lineSprite = Sprite.Create(tx, new Rect(0, 0, tx.width, tx.height), new Vector2(0.5f, 0.5f));
 
             _canvasGroup = GetComponent<CanvasGroup>();
             _canvasGroup.alpha = invisible ? 0 : 1;

@@ -26,6 +26,8 @@ namespace Sniper.Menu.CustomUI
         [SerializeField]
         private Texture2D[] _currencyIcons;
 
+        private Sprite _iconSprite;
+
         private void OnEnable()
         {
             if (ForAds)
@@ -76,7 +78,8 @@ namespace Sniper.Menu.CustomUI
             }
 
             _valueToGetText.text = ValueToGet.ToString("### ### ###");
-            _currencyPreview.sprite = Sprite.Create(Icon, new Rect(0, 0, Icon.width, Icon.height), new Vector2(0.5f, 0.5f));
+            Destroy(_iconSprite); //the one made at the last enable
+            _currencyPreview.sprite = _iconSprite = Sprite.Create(Icon, new Rect(0, 0, Icon.width, Icon.height), new Vector2(0.5f, 0.5f));
         }
 
         public void OnClick()

@@ -102,10 +102,7 @@ namespace Sniper.Menu.CustomUI {
 			// init content 
 			content.anchorMax = content.anchorMin = content.pivot = new Vector2(0.5f, 0.5f);
 			content.sizeDelta = new Vector2(ElementWidth * _children.Length + ElementsSpacing * (_children.Length - 1), content.sizeDelta.y);
-            if ( _selectedElementID != 0 && !reset ) {
-                _conentAnchoredPosition.x = _elementsPositions[_selectedElementID].x;
-                content.anchoredPosition = _conentAnchoredPosition;
-            } else {
+            if ( _selectedElementID == 0 || reset ) {
                 content.anchoredPosition = new Vector3(content.sizeDelta.x * 0.5f, 0);
             }
 
@@ -127,6 +124,11 @@ namespace Sniper.Menu.CustomUI {
 					}
 				}
 			}
+            if ( _selectedElementID != 0 && !reset ) { // the kept element's position is known once the items are placed
+                _selectedElementID = Mathf.Min(_selectedElementID, _children.Length - 1);
+                _conentAnchoredPosition.x = _elementsPositions[_selectedElementID].x;
+                content.anchoredPosition = _conentAnchoredPosition;
+            }
 			
 			_inited = true;
 			if ( !_isScrollProcessed ) {
@@ -183,7 +185,7 @@ namespace Sniper.Menu.CustomUI {
 			if ( !_isScrollProcessed ) {
 				return;
 			}
-			if ( !_inited ) {
+			if ( !_inited || _elementsPositions.Length == 0 ) {
 				return;
 			}
 
@@ -221,7 +223,7 @@ namespace Sniper.Menu.CustomUI {
 				content.anchoredPosition = _conentAnchoredPosition;
 				if ( AnimateWiggle ) {
 					var movement = _elementsPositions[_selectedElementID].x - content.anchoredPosition.x;
-					if ( movement < 50.0f ) {
+					if ( Mathf.Abs(movement) < 50.0f ) {
 						movement = 0.0f;
 					}
 					WiggleItems(movement);

@@ -72,6 +72,7 @@ namespace Sniper.Menu.CustomUI.Animations
                 particle.transform.localScale = Vector3.zero;
                 particle.gameObject.SetActive(true);
 
+                LeanTween.cancel(particle.gameObject); // a reused particle still spins from its last emission
                 LeanTween.scale(particle.gameObject, Vector3.one * Random.Range(0.25f, 1f), 0.15f);
                 LeanTween.rotateAround(particle.gameObject, Vector3.forward, 360, 1 / TurnSpeed).setLoopClamp();
                 LeanTween.move(particle.gameObject, particle.transform.position + (particle.transform.position - transform.position).normalized * Distance, 1 / (MoveSpeed + Random.Range(MoveSpeed * -0.1f, MoveSpeed * 0.1f))).setOnComplete(() =>
