@@ -56,7 +56,12 @@ namespace Sniper.Tests
                 Assert.True(MatchInformation.Instance.Players[1].IsAI);
 
                 var shots = Record();
-                PlayMoves(play, () => ShootAt(0.5f, 0.5f));
+                var scores = Play.Find<ScoreController>();
+                PlayMoves(play, () =>
+                {
+                    Assert.Equal(0f, scores.GetCurrentRoundResult(false));   // the bot moves second: none yet in this round
+                    ShootAt(0.5f, 0.5f);
+                });
                 Assert.Equal(new[] { 0, 0, 1, 1, 2, 2, 3, 3, 4, 4 }, shots.Take(10).Select(s => s.Round));
                 Assert.All(shots, s => Assert.Equal(shots.IndexOf(s) % 2 == 0, s.Local));
                 Assert.All(shots, s => Assert.True(s.Time <= s.ShotTime + StandIn.FrameStep));   // each move within its weapon's shot time

@@ -69,7 +69,7 @@ namespace Sniper.Controllers
         {
             return localPlayer 
                 ? _playerScoreItems[MatchController.CurrentRound].GetScore()
-                : _enemyScoreItems[MatchController.CurrentRound - 1].GetScore();
+                : _enemyScoreItems[MatchController.CurrentRound].GetScore();
         }
 
         public float[] GetPlayerResults(bool localPlayer = true)

@@ -299,7 +299,7 @@ namespace Sniper.Controllers
 				for(int j = 0; j < 5; j++)
 				{
 					int[] newPos 				= new int[]{startPoint[0] + j, startPoint[1] + i};
-					if((newPos[0] > 0) && (newPos[1] > 0) && (newPos[0] != xyPos[0]) && (newPos[1] != xyPos[1]))
+					if((newPos[0] > 0) && (newPos[1] > 0) && ((newPos[0] != xyPos[0]) || (newPos[1] != xyPos[1])))
 					{
 						pixel					= Utils.CommonUtils.ConvertColorToColor32(_colorMap.GetPixel(newPos[0], newPos[1]));
 

@@ -346,6 +346,8 @@ namespace Sniper.Controllers
 				MatchController.Rounds += _bonusShots;
 			}
 			MainSceneManager.Playing = true;
+			Observer.Subscribe(GameEvent.OnShot, OnShot);
+			Observer.Subscribe(GameEvent.MoveEnded, OnShot);
 			Observer.DispatchGameEvent(GameEvent.MatchStarted, true, null, ReceiverGroup.All);
 		}
 
@@ -586,6 +588,7 @@ namespace Sniper.Controllers
 			if (MatchInformation.Instance.GameMode.HasTime())
 			{
 				_timerFiller.MaxValue = MatchInformation.Instance.GameMode.GetRoundTime();
+				StopAllCoroutines();
 				StartCoroutine(UpdateTime(MatchController.MoveTimer));
 			}
 		}

@@ -249,8 +249,8 @@ namespace Sniper.Entity {
 			{
 				_loseObjects[j].SetActive(!_matchWon);
 			}
-			_careerCurrency.text = CommonUtils.RemoveEmptySpaces(DataHolder.Player.Currency.ToString("### ### ###"));
-			_careerSuperCurrency.text = CommonUtils.RemoveEmptySpaces(DataHolder.Player.SuperCurrency.ToString("### ### ###"));
+			_careerCurrency.text = CommonUtils.RemoveEmptySpaces(DataHolder.Player.Currency.ToString("### ### ##0"));
+			_careerSuperCurrency.text = CommonUtils.RemoveEmptySpaces(DataHolder.Player.SuperCurrency.ToString("### ### ##0"));
 			_energy.text = DataHolder.Player.Energy.ToString();
 			var expCutOff = CommonUtils.GetExpToCutOff(DataHolder.Player.Experience);
 			_careerExpSlider.MaxValue = CommonUtils.GetExpCap(DataHolder.Player.Experience) - expCutOff;
@@ -360,9 +360,9 @@ namespace Sniper.Entity {
 			{
 				_enemyPlayerName.text = MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal ? MatchInformation.Instance.Players[1].AssosiatedPhotonPlayer.NickName : MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.NickName;
 				index = MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal ? 0 : 1;
-				if (MatchInformation.Instance.Players[index].Avatar != null)
+				if (MatchInformation.Instance.Players[index == 0 ? 1 : 0].Avatar != null)
 				{
-					Texture2D _enemyTexture = MatchInformation.Instance.Players[index].Avatar;
+					Texture2D _enemyTexture = MatchInformation.Instance.Players[index == 0 ? 1 : 0].Avatar;
 					_enemyPlayerAvatar.sprite = Sprite.Create(_enemyTexture, new Rect(0f, 0f, _enemyTexture.width, _enemyTexture.height), new Vector2(0.5f, 0.5f));
 				}
 			}
@@ -390,8 +390,8 @@ namespace Sniper.Entity {
 			_matchResultAdButtonViews[index].SetActive(true);
 
 			//General windows
-			_currencyBalanceText.text = CommonUtils.RemoveEmptySpaces(DataHolder.Player.Currency.ToString("### ### ###"));
-			_superCurrencyBalanceText.text = CommonUtils.RemoveEmptySpaces(DataHolder.Player.SuperCurrency.ToString("### ### ###"));
+			_currencyBalanceText.text = CommonUtils.RemoveEmptySpaces(DataHolder.Player.Currency.ToString("### ### ##0"));
+			_superCurrencyBalanceText.text = CommonUtils.RemoveEmptySpaces(DataHolder.Player.SuperCurrency.ToString("### ### ##0"));
 			int expCutOff = CommonUtils.GetExpToCutOff(DataHolder.Player.Experience);
 			_expSlider.MaxValue = CommonUtils.GetExpCap(DataHolder.Player.Experience) - expCutOff;
 			_expSlider.Value = DataHolder.Player.Experience - expCutOff;
@@ -447,7 +447,8 @@ namespace Sniper.Entity {
 
 			switch (type) {
 			case Reward.RewardType.Exp:
-				EmissionAnimation.Emit (_reward.transform.position, _expSlider.transform.position, type);
+				BarFiller _expFiller = MatchInformation.Instance.GameMode.GetModeType() == ModeType.Multiplayer ? _expSlider : _careerExpSlider;
+				EmissionAnimation.Emit (_reward.transform.position, _expFiller.transform.position, type);
 				yield return new WaitForSeconds (_rewardMoveTime);
 				int oldExp = DataHolder.Player.Experience;
 				NetworkingObserver.Dispatch (NetworkingEvent.OnMatchFinished, RequestManager.RequestType.AddExp, value);

@@ -23,7 +23,7 @@ namespace Sniper.GameModes
 
         public override int GetDistanceForRound(int round)
         {
-            return (int)MatchInformation.Instance.MultiplayerLevel.Distances[MatchController.CurrentRound];
+            return (int)MatchInformation.Instance.MultiplayerLevel.Distances[Mathf.Min(round, MatchInformation.Instance.MultiplayerLevel.Distances.Length - 1)];
         }
 
         public override int GetRounds()

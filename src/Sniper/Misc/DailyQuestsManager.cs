@@ -315,8 +315,9 @@ namespace Sniper.Misc
             if (MatchInformation.Instance.AdditionalRound)
             {
                 // This key is present only during an additional round, so a goal requiring
-                // additionalMove counts only hits from such rounds.
-                hash.Add("additionalMove", MatchInformation.Instance.AdditionalRound);
+                // additionalMove counts only hits from such rounds. Its value is 1 as text, so
+                // Proceed can parse it like the goal's.
+                hash.Add("additionalMove", "1");
             }
 
             CurrentQuest.Submit(QuestEvent.Hit, currenMoveValue, hash);
