@@ -102,6 +102,7 @@ namespace Sniper.Tests
                 Assert.Equal(5, shots[10].Round);
                 Assert.Equal(9f, shots[10].Points, 2);
                 Assert.True(play.Until(() => DataHolder.Player.Currency == coins + level.Fee, 20f));
+                Assert.Equal(8, Play.Get<Image>(Play.Find<MatchResultWindow>(), "_enemyPlayerAvatar").sprite.texture.width);   // the results show the opponent's avatar
             }
         }
 
