@@ -682,7 +682,7 @@ namespace Host
             return window;
         }
 
-        private static ShopItem ShopItemOf(Transform parent, string productId, float price, CurrencyType get, int value, string message)
+        private static ShopItem ShopItemOf(Transform parent, string productId, float price, CurrencyType currencyToGet, int value, string message)
         {
             ShopItem item = Ui<ShopItem>(parent, productId);
             item.gameObject.AddComponent<Image>();
@@ -690,7 +690,7 @@ namespace Host
             item._productID = productId;
             item.Price = price;
             item.CurrencyToSpend = CurrencyType.Donate;
-            item.CurrencyToGet = get;
+            item.CurrencyToGet = currencyToGet;
             item.ValueToGet = value;
             item.Message = message;
             item.Icon = Wire.Texture(productId, 64);
