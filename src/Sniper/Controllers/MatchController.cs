@@ -15,8 +15,8 @@ namespace Sniper.Controllers
     public class MatchController : Initializable
     {
         public static float MoveTimer;
-        private static int _temp = 0;
-        public static int CurrentRound { get { return _temp; } set { _temp = value; } }
+        private static int _currentRound = 0;
+        public static int CurrentRound { get { return _currentRound; } set { _currentRound = value; } }
         public static int ActivePlayerID;
         // для офлайна и вабинара
         public static List<int> PlayerIds { get; private set; }
@@ -271,7 +271,7 @@ namespace Sniper.Controllers
             {
                 if (_mode.IsSingleplayerTask && _mode.HasTime())
                 {
-                    (((ITimeContaining)MatchInformation.Instance.SingleplayerTask)).Finish();
+                    ((ITimeContaining)MatchInformation.Instance.SingleplayerTask).Finish();
                 }
 
                 StopAllCoroutines();
