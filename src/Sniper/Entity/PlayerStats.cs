@@ -95,8 +95,7 @@ namespace Sniper.Entity
 			{
 				return;
 			}
-			bool flag = (bool)((object[])data)[0];
-			if (flag)
+			if ((bool)((object[])data)[0])
 			{
 				Wins++;
 			}
@@ -109,16 +108,16 @@ namespace Sniper.Entity
 			{
 				return;
 			}
-			object[] array = (object[])data;
-			if ((bool)array[0])
+			object[] shotData = (object[])data;
+			if ((bool)shotData[0])
 			{
 				Shots++;
-				float num = (float)array[2];
-				if (num <= 0f)
+				float score = (float)shotData[2];
+				if (score <= 0f)
 				{
 					Misses++;
 				}
-				else if ((!MatchInformation.Instance.AdditionalRound && num == 10f) || num == 12f)
+				else if ((!MatchInformation.Instance.AdditionalRound && score == Globals.Bullseye) || score == Globals.SecondBullsEye)
 				{
 					BullsEyeHits++;
 				}
