@@ -54,13 +54,13 @@ namespace Sniper.Controllers
         {
             try
             {
-                var a = (object[]) data;
-                gameObject.SetActive((bool)a[0]);
+                var settings = (object[]) data;
+                gameObject.SetActive((bool)settings[0]);
                 if (!gameObject.activeInHierarchy)
                 {
                     throw new Exception("AI is disabled");
                 }
-                Difficulty = (float) a[1];
+                Difficulty = (float) settings[1];
                 _camTransform = Camera.main.transform;
                 _initJoystickPos = _joystick.transform.position;
                 _curve = gameObject.AddComponent<BGCurve>();
@@ -229,14 +229,14 @@ namespace Sniper.Controllers
 
                 var trueDesiredRotationEuler = _desiredRotationEuler;
 
-                var YCorrection = 0f;
+                var yCorrection = 0f;
                 if(TargetController.DistanceToTarget > WeaponController.CurrentWeapon.SightingRange)
                 {
                     var rest = TargetController.DistanceToTarget - WeaponController.CurrentWeapon.SightingRange;
-                    YCorrection = rest * 0.002f;
+                    yCorrection = rest * 0.002f;
                 }
 
-                trueDesiredRotationEuler.x += -YCorrection*WeaponController.Compensation;
+                trueDesiredRotationEuler.x += -yCorrection*WeaponController.Compensation;
 
                 var eulerRotationDelta = Vector3.Distance(_camRotationEuler, trueDesiredRotationEuler);
 
