@@ -69,7 +69,7 @@ namespace Sniper.GameModes
             data[2] = deltaStars;
             if (winned)
             {
-                Dictionary<RequestManager.RequestType, object> dictionary = new Dictionary<RequestManager.RequestType, object>();
+                Dictionary<RequestManager.RequestType, object> requests = new Dictionary<RequestManager.RequestType, object>();
                 DataHolder.Player.Energy += 1;
                 if (deltaStars > 0)
                 {
@@ -77,7 +77,7 @@ namespace Sniper.GameModes
                     {
                         PlayerPrefs.SetInt("career_lvl_" + MatchInformation.Instance.SingleplayerTask.ID, stars);
                     }
-                    NetworkingObserver.Dispatch(NetworkingEvent.Mock, dictionary);
+                    NetworkingObserver.Dispatch(NetworkingEvent.Mock, requests);
                 }
             }
             Observer.DispatchGameEvent(GameEvent.MatchResultsReady, true, data, ReceiverGroup.All);
