@@ -104,8 +104,8 @@ namespace Sniper.Entity {
 		#region Common Logic
 		public void Show(ModeType currentMode, object args)
 		{
-			string _mBackground = MatchInformation.Instance.MultiplayerLevel != null ? MatchInformation.Instance.MultiplayerLevel.BackgroundPath : MatchInformation.Instance.SingleplayerTask.BackgroundPath;
-			Texture2D _mapPreview = Resources.Load(_mBackground) as Texture2D;
+			string backgroundPath = MatchInformation.Instance.MultiplayerLevel != null ? MatchInformation.Instance.MultiplayerLevel.BackgroundPath : MatchInformation.Instance.SingleplayerTask.BackgroundPath;
+			Texture2D _mapPreview = Resources.Load(backgroundPath) as Texture2D;
 			GetComponent<Image>().sprite = Sprite.Create(_mapPreview, new Rect(0f, 0f, _mapPreview.width, _mapPreview.height), Vector2.one * 0.5f);
 			gameObject.SetActive(true);
 			switch (currentMode)
@@ -209,8 +209,7 @@ namespace Sniper.Entity {
 			_menuButton.transform.position = new Vector3(initMenuButtonPos.x - 1500f, initMenuButtonPos.y);
 			_nextMatchButton.transform.position = new Vector3(initNextMatchButtonPos.x + 1500, initNextMatchButtonPos.y);
 
-			int value = MatchInformation.Instance.MultiplayerLevel.Fee;
-			yield return MakeReward(Reward.RewardType.Currency, value);
+			yield return MakeReward(Reward.RewardType.Currency, MatchInformation.Instance.MultiplayerLevel.Fee);
 			_adsButton.SetActive(false);
 			LeanTween.move(_menuButton, initMenuButtonPos, 0.5f).setEaseOutCubic();
 			LeanTween.move(_nextMatchButton, initNextMatchButtonPos, 0.5f).setEaseOutCubic();
@@ -277,7 +276,7 @@ namespace Sniper.Entity {
 
 				try
 				{
-					if (MatchInformation.Instance.SingleplayerTask.ID == 60)
+					if (MatchInformation.Instance.SingleplayerTask.ID == Globals.CareerLevelsCount)
 					{
 						_nextCareerTaskButton.SetActive(false);
 					}
@@ -632,13 +631,13 @@ namespace Sniper.Entity {
 		{
 			if (source.Length > 5)
 			{
-				ScoreItem[] newArr = new ScoreItem[5];
+				ScoreItem[] directScores = new ScoreItem[5];
 				decisiveResult = source[5];
-				for (int i = 0; i < newArr.Length; i++)
+				for (int i = 0; i < directScores.Length; i++)
 				{
-					newArr[i] = source[i];
+					directScores[i] = source[i];
 				}
-				source = newArr;
+				source = directScores;
 			}
 			else
 			{
