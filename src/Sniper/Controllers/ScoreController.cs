@@ -318,16 +318,16 @@ namespace Sniper.Controllers
 
             scoreItemContainer[moveNumber].SetScore(score, localPlayer);
 
-            int localID = 0;
+            int shooterID = 0;
             if (localPlayer)
-                localID = MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal ? 0 : 1;
+                shooterID = MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal ? 0 : 1;
             else
-                localID = !MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal ? 0 : 1;
+                shooterID = !MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal ? 0 : 1;
 
             if (!MatchInformation.Instance.AdditionalRound)
-                MatchInformation.Instance.Players[localID].CurrentScore += score;
+                MatchInformation.Instance.Players[shooterID].CurrentScore += score;
             else
-                MatchInformation.Instance.Players[localID].DecisiveShot = score;
+                MatchInformation.Instance.Players[shooterID].DecisiveShot = score;
 
             UpdatePlayerScores();
         }
@@ -343,13 +343,13 @@ namespace Sniper.Controllers
 
         private void UpdateCareerShotsCount(bool shot = false)
         {
-            int value = MatchController.Rounds - MatchController.CurrentRound;
+            int shotsLeft = MatchController.Rounds - MatchController.CurrentRound;
             if (shot)
-                --value;
+                --shotsLeft;
             
             for (int i = 0; i < _shots.Length; i++)
             {
-                _shots[i].SetActive(i < value);
+                _shots[i].SetActive(i < shotsLeft);
             }
         }
 
@@ -368,11 +368,11 @@ namespace Sniper.Controllers
 
         private void UpdatePlayerScores()
         {
-            int id = 0;
+            int localID = 0;
             if (MainSceneManager.Online)
-                id = MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal ? 0 : 1;
+                localID = MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal ? 0 : 1;
 
-            int score = (int)MatchInformation.Instance.Players[id].CurrentScore;
+            int score = (int)MatchInformation.Instance.Players[localID].CurrentScore;
 
             switch (MatchInformation.Instance.GameMode.GetModeType())
             {
@@ -390,16 +390,16 @@ namespace Sniper.Controllers
 
             if (!MatchInformation.Instance.GameMode.IsSinglePlayer)
             {
-                int _id = id == 0 ? 1 : 0;
+                int enemyID = localID == 0 ? 1 : 0;
 
-                score = (int)MatchInformation.Instance.Players[_id].CurrentScore;
+                score = (int)MatchInformation.Instance.Players[enemyID].CurrentScore;
                 _enemyTotalScoreText.text = score.ToString();
                            
-                int enemyID = _id == 0 ? 1 : 0; ;
+                int localPlayerID = enemyID == 0 ? 1 : 0;
 
-                _localPlayerTotalScoreText.color = MatchInformation.Instance.Players[enemyID].CurrentScore > MatchInformation.Instance.Players[_id].CurrentScore 
+                _localPlayerTotalScoreText.color = MatchInformation.Instance.Players[localPlayerID].CurrentScore > MatchInformation.Instance.Players[enemyID].CurrentScore 
                     ? _leadingColors[0] : Color.white;
-                _enemyTotalScoreText.color = MatchInformation.Instance.Players[_id].CurrentScore > MatchInformation.Instance.Players[enemyID].CurrentScore 
+                _enemyTotalScoreText.color = MatchInformation.Instance.Players[enemyID].CurrentScore > MatchInformation.Instance.Players[localPlayerID].CurrentScore 
                     ? _leadingColors[1] : Color.white;
             }          
         }
