@@ -10,19 +10,19 @@ public class LTtest : MonoBehaviour
 	private void Start()
 	{
 		_animatedObjs = new System.Collections.Generic.List<GameObject>();
-		foreach (var c in Curves)
+		foreach (var curve in Curves)
 		{
-			GameObject go = GameObject.CreatePrimitive(PrimitiveType.Cube);
-			_animatedObjs.Add(go);
-			go.transform.position = new Vector3(5f * _animatedObjs.Count, 0, 0);
-			LeanTween.moveZ(go, 10f, AnimSpeed).setEase(c).setLoopClamp();
+			GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
+			_animatedObjs.Add(cube);
+			cube.transform.position = new Vector3(5f * _animatedObjs.Count, 0, 0);
+			LeanTween.moveZ(cube, 10f, AnimSpeed).setEase(curve).setLoopClamp();
 			
-			GameObject textubko = new GameObject("curve name");
-			textubko.AddComponent<TextMesh>();
-			textubko.transform.SetParent(go.transform);
-			textubko.transform.localPosition = new Vector3(0, 2, 0);
-			textubko.transform.rotation = Quaternion.Euler(new Vector3(0, 90, 0));
-			textubko.GetComponent<TextMesh>().text = c.ToString();
+			GameObject curveLabel = new GameObject("curve name");
+			curveLabel.AddComponent<TextMesh>();
+			curveLabel.transform.SetParent(cube.transform);
+			curveLabel.transform.localPosition = new Vector3(0, 2, 0);
+			curveLabel.transform.rotation = Quaternion.Euler(new Vector3(0, 90, 0));
+			curveLabel.GetComponent<TextMesh>().text = curve.ToString();
 		}
 
         EncryptionTest();
@@ -32,13 +32,13 @@ public class LTtest : MonoBehaviour
     {
         int mySecretNumber = 5;
         int anotherNumber = 10;
-        int someVariable = 100;
-        int someVariable2 = someVariable ^ mySecretNumber;
-        Debug.Log("first encrypted value: " + someVariable2);
-        int old = someVariable2 ^ mySecretNumber;
-        int old2 = someVariable2 ^ anotherNumber;
-        Debug.Log("decrypted with first key: " + old);
-        Debug.Log("decrypted with second key: " + old2);
+        int plainValue = 100;
+        int encryptedValue = plainValue ^ mySecretNumber;
+        Debug.Log("first encrypted value: " + encryptedValue);
+        int decryptedWithFirstKey = encryptedValue ^ mySecretNumber;
+        int decryptedWithSecondKey = encryptedValue ^ anotherNumber;
+        Debug.Log("decrypted with first key: " + decryptedWithFirstKey);
+        Debug.Log("decrypted with second key: " + decryptedWithSecondKey);
 
     }
 }
