@@ -40,7 +40,7 @@ public class FPS : MonoBehaviour
         if (timeNow > lastInterval + updateInterval) //当现在的时间大于“上次的时间+更新时间”时候  
         {
             // Example: 31 frames over 0.52 seconds gives about 59.6.
-            fps = (float)(frames / (timeNow - lastInterval));  //计算这段时间内的FPS 
+            fps = frames / (timeNow - lastInterval);  //计算这段时间内的FPS 
             frames = 0;       //将帧数清零     
             lastInterval = timeNow;    //改变“上次的时间”为“现在的时间”  
         }
