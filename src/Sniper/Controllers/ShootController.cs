@@ -86,7 +86,7 @@ namespace Sniper.Controllers
 			
 			if(WeaponController.CurrentWeapon.AimType == Entity.AimType.IronSight)
 			{
-				yOffset += -0.071f;
+				yOffset += Globals.MusketAimOffsetY;
 			}
 			Vector3 shootPoint = new Vector3(	_camTransform.forward.x, _camTransform.forward.y + yOffset, _camTransform.forward.z);
 
@@ -102,14 +102,14 @@ namespace Sniper.Controllers
 			if(Physics.Raycast(_camTransform.position, shootPoint, out hit))
 			{
 				Vector3 holePosition = hit.point;
-				_lastHit					 		 = (GameObject)Instantiate(_bulletHolePrefab, holePosition, Quaternion.identity, _targetTransform);
+				_lastHit					 		 = Instantiate(_bulletHolePrefab, holePosition, Quaternion.identity, _targetTransform);
 				_lastHit.transform.localRotation	 = Quaternion.identity;
 				_lastHit.transform.localPosition	 = new Vector3(_lastHit.transform.localPosition.x, _lastHit.transform.localPosition.y, -0.3f);
 				if(hit.transform.tag == "Target")
 				{
 					Vector3 targetSize 				 = (hit.collider as BoxCollider).size;
-					Vector3 target 					 = Vector3.zero - (targetSize * 0.5f);
-					Vector3 localHolePosition		 = _lastHit.transform.localPosition - target;
+					Vector3 targetOrigin			 = Vector3.zero - (targetSize * 0.5f);
+					Vector3 localHolePosition		 = _lastHit.transform.localPosition - targetOrigin;
 					normalizedAimPoint			 	 = new Vector2(localHolePosition.x / targetSize.x, localHolePosition.y / targetSize.y);
 					
 				}
@@ -130,8 +130,8 @@ namespace Sniper.Controllers
 				_bulletHoles.Add(_lastHit);
 			}
 
-			float[] d = new float[]{normalizedAimPoint.x, normalizedAimPoint.y};
-			Observer.DispatchGameEvent(GameEvent.OnShot, true, d, ReceiverGroup.All);
+			float[] aimPointCoords = new float[]{normalizedAimPoint.x, normalizedAimPoint.y};
+			Observer.DispatchGameEvent(GameEvent.OnShot, true, aimPointCoords, ReceiverGroup.All);
 		}
 
 		private int _bulletSortingLayer;	//постоянное увеличение (чтобы на все клики было разное значение) к Sorting order пули при попадании
@@ -177,7 +177,7 @@ namespace Sniper.Controllers
 
 		private IEnumerator DisableSecondCam()
 		{
-			float usedTime 		= 3f;
+			float usedTime 		= Globals.AfterShotAnimationsTime;
 			yield return new WaitForSeconds(usedTime * 0.7f);
 			LeanTween.moveX(_secondCameraRT.transform.parent.gameObject, _initSecondCameraRtParentPosition.x + 1500, usedTime * 0.15f).setOnComplete(()=>
 			{
