@@ -261,14 +261,14 @@ namespace Sniper.Controllers
 			XmlDocument xmlDoc 				= new XmlDocument();
 			xmlDoc.LoadXml(configTextAsset.text);
 			XmlNodeList nodeList 			= xmlDoc.SelectSingleNode("pointsTable").ChildNodes;
-			Dictionary<Color32, float> tempDictionary = new Dictionary<Color32, float>();
+			Dictionary<Color32, float> pointsByColor = new Dictionary<Color32, float>();
 			foreach(XmlNode node in nodeList)
 			{
 				Color pointsColor 				= Utils.CommonUtils.HexToColor(node.SelectSingleNode("value").InnerText);
 				float points 					= float.Parse(node.Attributes["id"].InnerText);
-				tempDictionary.Add(Utils.CommonUtils.ConvertColorToColor32(pointsColor), points);
+				pointsByColor.Add(Utils.CommonUtils.ConvertColorToColor32(pointsColor), points);
 			}
-			_points 								= tempDictionary;
+			_points 								= pointsByColor;
 			Resources.UnloadAsset(configTextAsset);
 			Observer.DispatchGameEvent(GameEvent.TargetInited, true, null, ReceiverGroup.All);
 		}
