@@ -77,11 +77,11 @@ namespace Sniper.Controllers
 
 		private void SetWeapon(object args)
 		{
-			PlayerInfo localPlayer = MatchInformation.Instance.GetPlayer((int)args);
+			PlayerInfo activePlayer = MatchInformation.Instance.GetPlayer((int)args);
 
-			CurrentWeapon = Resources.Load("Weapons/" + localPlayer.WeaponID) as Weapon;
-			Texture2D gunSprite = Resources.Load(CurrentWeapon.PathToTexture) as Texture2D;
-			_gun.sprite = Sprite.Create(gunSprite, new Rect(0f, 0f, gunSprite.width, gunSprite.height), new Vector2(0.5f, 0.5f));
+			CurrentWeapon = Resources.Load("Weapons/" + activePlayer.WeaponID) as Weapon;
+			Texture2D gunTexture = Resources.Load(CurrentWeapon.PathToTexture) as Texture2D;
+			_gun.sprite = Sprite.Create(gunTexture, new Rect(0f, 0f, gunTexture.width, gunTexture.height), new Vector2(0.5f, 0.5f));
 			_gun.SetNativeSize();
 
 			RectTransform gunRect = _gun.GetComponent<RectTransform>();
