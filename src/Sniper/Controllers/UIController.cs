@@ -410,7 +410,7 @@ namespace Sniper.Controllers
 				LeanTween.alphaCanvas(_localPlayerInfo.GetComponent<CanvasGroup>(), local ? 1 : 0.6f, 0.5f);
 				LeanTween.alphaCanvas(_enemyPlayerInfo.GetComponent<CanvasGroup>(), local ? 0.6f : 1, 0.5f);
 			}			
-			Action seq = () => {
+			Action showMoveMessage = () => {
 				ShowMessage(MatchController.CurrentRound + 1, message, divergence, local, () =>
 				{
 					Observer.DispatchGameEvent(GameEvent.ShowWeapon, true, null, ReceiverGroup.All);
@@ -419,10 +419,10 @@ namespace Sniper.Controllers
 			if (MatchInformation.Instance.AdditionalRound && MatchController.ActivePlayerID == MatchController.PlayerIds[0])
 			{
 				//Покажем сообщение о решающем выстреле
-				ShowDecisiveShotMessage(seq);				
+				ShowDecisiveShotMessage(showMoveMessage);				
 			} else
             {
-				seq();
+				showMoveMessage();
             }
 		}
 
@@ -472,7 +472,7 @@ namespace Sniper.Controllers
 
             _circleForValue.GetComponent<Image>().color = win ? _playerColors[0] : _playerColors[1];
 			_afterShotMessage.transform.parent.localPosition = new Vector3(-1500, _afterShotMessage.transform.parent.localPosition.y, 0);
-			float usedTime = 3;
+			float usedTime = Globals.AfterShotAnimationsTime;
 			LTSeq seq = LeanTween.sequence(true);
 			seq.append(0.25f);
 			seq.append(() => {
@@ -812,15 +812,15 @@ namespace Sniper.Controllers
 						//Если шанс не предоставлялся - показываем окно выбора покупки продолжения
 						waiter.append(() =>
 						{		
-							bool _whatOutOf = MatchInformation.Instance.GameMode.HasTime();
-							_headerMessage.text = "OUT OF " + (_whatOutOf ? "TIME" : "AMMO");
-							foreach (Image rsImage in _resourceImages)
+							bool outOfTime = MatchInformation.Instance.GameMode.HasTime();
+							_headerMessage.text = "OUT OF " + (outOfTime ? "TIME" : "AMMO");
+							foreach (Image resourceImage in _resourceImages)
 							{
-								rsImage.sprite = _whatOutOf ? _resourceSprites[1] : _resourceSprites[0];
+								resourceImage.sprite = outOfTime ? _resourceSprites[1] : _resourceSprites[0];
 							}
 							foreach (Text amount in _bonusAmountTexts)
 							{
-								amount.text = "+" + (_whatOutOf ? _bonusTime + " <color=#FFFFFFFF>sec</color>" : _bonusShots.ToString());
+								amount.text = "+" + (outOfTime ? _bonusTime + " <color=#FFFFFFFF>sec</color>" : _bonusShots.ToString());
 							}
 							
 							if (DataHolder.Player.Energy > 1)
@@ -916,9 +916,9 @@ namespace Sniper.Controllers
 						if (MainSceneManager.Online)
 						{
 							Vector3 targetPos = TargetController.TargetGO.transform.position;
-							object data = new object[2];
-							((object[])data)[0] = new float[] { cameraRotation.x, cameraRotation.y, cameraRotation.z };
-							((object[])data)[1] = new float[] { targetPos.x, targetPos.y, targetPos.z };
+							object[] data = new object[2];
+							data[0] = new float[] { cameraRotation.x, cameraRotation.y, cameraRotation.z };
+							data[1] = new float[] { targetPos.x, targetPos.y, targetPos.z };
 							Observer.DispatchGameEvent(GameEvent.Shoot, false, data, ReceiverGroup.All);
 						}
 						else
