@@ -24,7 +24,7 @@ namespace UnityEngine
 
         public int frequency { get { return m_Frequency; } }
 
-        /// <summary>A silent clip of lengthSamples samples per channel at frequency Hz (what the stand-in's loader uses for a .wav).</summary>
+        /// <summary>A silent clip of lengthSamples samples per channel at frequency Hz.</summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             AudioClip clip = new AudioClip();
