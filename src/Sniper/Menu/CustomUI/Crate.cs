@@ -54,14 +54,14 @@ namespace Sniper.Menu.CustomUI
         {
             int rnd = UnityEngine.Random.Range(1, 101);
 
-            List<Weapon.WeaponClass> colowsToDrop = new List<Weapon.WeaponClass>();
+            List<Weapon.WeaponClass> classesToDrop = new List<Weapon.WeaponClass>();
             int percentAmount = 100;
             for (int i = 0; i < CrateOptions.Length; i++)
             {
                 percentAmount -= CrateOptions[i];
                 if (rnd > percentAmount)
                 {
-                    colowsToDrop.Add((Weapon.WeaponClass)i);
+                    classesToDrop.Add((Weapon.WeaponClass)i);
                     break;
                 }
 
@@ -69,8 +69,8 @@ namespace Sniper.Menu.CustomUI
                     break;
             }
 
-            int randomColow = UnityEngine.Random.Range((int)colowsToDrop[0], (int)colowsToDrop[0] + colowsToDrop.Count);
-            Weapon.WeaponClass dropClass = (Weapon.WeaponClass)randomColow;
+            int randomClass = UnityEngine.Random.Range((int)classesToDrop[0], (int)classesToDrop[0] + classesToDrop.Count);
+            Weapon.WeaponClass dropClass = (Weapon.WeaponClass)randomClass;
 
             Weapon[] weapons = DataHolder.GameWeapons.Where(weapon => weapon.Class == dropClass).ToArray();
             int rndWeaponID = UnityEngine.Random.Range(0, weapons.Length);
@@ -79,13 +79,13 @@ namespace Sniper.Menu.CustomUI
 
             if (DataHolder.Player.HasWeapon(weaponToSend.ID))
             {
-                float cashToPay = weaponToSend.Currency == CurrencyType.coins ? weaponToSend.Price : 0;
-                float coinsToPay = weaponToSend.Currency == CurrencyType.dollars ? weaponToSend.Price : 0;
+                float coinsValue = weaponToSend.Currency == CurrencyType.coins ? weaponToSend.Price : 0;
+                float dollarsValue = weaponToSend.Currency == CurrencyType.dollars ? weaponToSend.Price : 0;
                 if (weaponToSend.Currency == CurrencyType.Donate)
-                    coinsToPay += 1 * (weaponToSend.Price * 100);
+                    dollarsValue += Globals.SuperCurrencyPerCent * (weaponToSend.Price * 100);
                 
-                var curType = cashToPay != 0 ? CurrencyType.coins : CurrencyType.dollars;
-                int value = curType == CurrencyType.coins ? (int)cashToPay : (int)coinsToPay;
+                var curType = coinsValue != 0 ? CurrencyType.coins : CurrencyType.dollars;
+                int value = curType == CurrencyType.coins ? (int)coinsValue : (int)dollarsValue;
 
                 if (UnityEngine.Random.Range(0, 2) == 0)//reduce payment when reveive money
                     value /= 2;
