@@ -93,11 +93,11 @@ namespace Sniper.Menu.CustomUI
         {
             if (_complete && _state == State.Open)
             {
-                int cashValue = _rewardCurrency == CurrencyType.coins ? _rewardValue : 0;
-                int coinsValue = _rewardCurrency == CurrencyType.dollars ? _rewardValue : 0;
+                int coinsValue = _rewardCurrency == CurrencyType.coins ? _rewardValue : 0;
+                int dollarsValue = _rewardCurrency == CurrencyType.dollars ? _rewardValue : 0;
 
-                var curType = coinsValue > 0 ? CurrencyType.dollars : CurrencyType.coins;
-                int val = coinsValue > 0 ? coinsValue : cashValue;
+                var curType = dollarsValue > 0 ? CurrencyType.dollars : CurrencyType.coins;
+                int val = dollarsValue > 0 ? dollarsValue : coinsValue;
 
                 MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious, new object[] { curType, val, "quest" });
 
