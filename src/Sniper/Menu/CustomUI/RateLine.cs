@@ -37,15 +37,15 @@ namespace Sniper.Menu.CustomUI
 
         public void Init(string name, int score, int position, int countryId, bool isLocalPlayer, bool invisible = false,bool isExperience = false)
         {
-            bool first = position <= 3;
-            _positionIcon.gameObject.SetActive(first);
-            _positionText.gameObject.SetActive(!first);
+            bool isTopThree = position <= 3;
+            _positionIcon.gameObject.SetActive(isTopThree);
+            _positionText.gameObject.SetActive(!isTopThree);
 
-            if (first)
+            if (isTopThree)
             {
-                var tex = _positionTextures[position - 1];
+                var positionTexture = _positionTextures[position - 1];
                 Destroy(_positionSprite);
-                _positionIcon.sprite = _positionSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                _positionIcon.sprite = _positionSprite = Sprite.Create(positionTexture, new Rect(0, 0, positionTexture.width, positionTexture.height), new Vector2(0.5f, 0.5f));
             }
             else
             {
@@ -62,9 +62,9 @@ namespace Sniper.Menu.CustomUI
 
             _score.text = score.ToString();
 
-            var tx = isLocalPlayer ? _stateTextures[1] : _stateTextures[0];
+            var lineTexture = isLocalPlayer ? _stateTextures[1] : _stateTextures[0];
             Destroy(_lineSprite);
-            GetComponent<Image>().sprite = _lineSprite = Sprite.Create(tx, new Rect(0, 0, tx.width, tx.height), new Vector2(0.5f, 0.5f));
+            GetComponent<Image>().sprite = _lineSprite = Sprite.Create(lineTexture, new Rect(0, 0, lineTexture.width, lineTexture.height), new Vector2(0.5f, 0.5f));
 
             _canvasGroup = GetComponent<CanvasGroup>();
             _canvasGroup.alpha = invisible ? 0 : 1;
