@@ -59,36 +59,36 @@ namespace Sniper.Menu
 
 		private void AnimateButtonPositions(bool show)
 		{
-			foreach(GameObject obj in _bottomButtons)
+			foreach(GameObject button in _bottomButtons)
 			{
-				float initObjY = obj.transform.position.y;
+				float initButtonY = button.transform.position.y;
 				if(show)
 				{
-					obj.transform.position = new Vector3(obj.transform.position.x, initObjY - 1000f);
-					LeanTween.moveY(obj, initObjY, GetShowTransitionTime()).setEaseOutCubic();
+					button.transform.position = new Vector3(button.transform.position.x, initButtonY - 1000f);
+					LeanTween.moveY(button, initButtonY, GetShowTransitionTime()).setEaseOutCubic();
 				}
 				else
 				{
-					LeanTween.moveY(obj, initObjY - 1000f, GetCloseTransitionTime()).setEaseInCubic().setOnComplete(()=>
+					LeanTween.moveY(button, initButtonY - 1000f, GetCloseTransitionTime()).setEaseInCubic().setOnComplete(()=>
 					{
-						obj.transform.position = new Vector3(obj.transform.position.x, initObjY);
+						button.transform.position = new Vector3(button.transform.position.x, initButtonY);
 					});
 				}
 			}
 
-			foreach(GameObject obj in _topButtons)
+			foreach(GameObject button in _topButtons)
 			{
-				float initObjY = obj.transform.position.y;
+				float initButtonY = button.transform.position.y;
 				if(show)
 				{
-					obj.transform.position = new Vector3(obj.transform.position.x, initObjY + 1000f);
-					LeanTween.moveY(obj, initObjY, GetShowTransitionTime()).setEaseOutCubic();
+					button.transform.position = new Vector3(button.transform.position.x, initButtonY + 1000f);
+					LeanTween.moveY(button, initButtonY, GetShowTransitionTime()).setEaseOutCubic();
 				}
 				else
 				{
-					LeanTween.moveY(obj, initObjY + 1000f, GetCloseTransitionTime()).setEaseInCubic().setOnComplete(()=>
+					LeanTween.moveY(button, initButtonY + 1000f, GetCloseTransitionTime()).setEaseInCubic().setOnComplete(()=>
 					{
-						obj.transform.position = new Vector3(obj.transform.position.x, initObjY);
+						button.transform.position = new Vector3(button.transform.position.x, initButtonY);
 					});
 				}
 			}
