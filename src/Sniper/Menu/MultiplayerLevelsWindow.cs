@@ -33,22 +33,22 @@ namespace Sniper.Menu
 
 			ShowLevels();
 
-			string name = string.Empty;
+			string modeName = string.Empty;
 
 			switch(_chosenAim)
 			{
 				case AimType.IronSight:
-					name = "Iron sight".ToUpper();
+					modeName = "Iron sight".ToUpper();
 					break;
 				case AimType.Marksman:
-					name = "Marksman rifles".ToUpper();
+					modeName = "Marksman rifles".ToUpper();
 					break;
 				case AimType.Sniper:
-					name = "Sniper rifles".ToUpper();
+					modeName = "Sniper rifles".ToUpper();
 					break;
 			}
 
-			_currentModeName.text = name;
+			_currentModeName.text = modeName;
 
 			UpdateWeaponInfo();
 		}
