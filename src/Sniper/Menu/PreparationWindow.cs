@@ -120,7 +120,7 @@ namespace Sniper.Menu
 				else
 				{
 					StartTutorial();
-					DataHolder.Player.Energy = 3;
+					DataHolder.Player.Energy = Globals.PlayerStartEnergy;
 				}
 				PlayerPrefs.SetInt("runs", PreparationWindow.RunNubmer + 1);
 			}
