@@ -29,12 +29,12 @@ namespace Sniper.Menu
 
 			for (int i = 0; i < _animated.Length; i ++)
 			{
-				var obj = _animated[i];
-				obj.transform.localScale = new Vector3(0.1f, 0.1f);
+				var animatedObject = _animated[i];
+				animatedObject.transform.localScale = new Vector3(0.1f, 0.1f);
 
-				LeanTween.scaleX(obj, 1f, 0.625f).setDelay(i * 0.05f).setEaseInOutBounce().setOnComplete(delegate ()
+				LeanTween.scaleX(animatedObject, 1f, 0.625f).setDelay(i * 0.05f).setEaseInOutBounce().setOnComplete(delegate ()
 				{
-					LeanTween.scaleY(obj, 1f, 0.125f).setEaseInOutBounce();
+					LeanTween.scaleY(animatedObject, 1f, 0.125f).setEaseInOutBounce();
 				});
 				
 			}

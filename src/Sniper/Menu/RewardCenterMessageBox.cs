@@ -55,10 +55,10 @@ namespace Sniper.Menu
 
 			ControlMoneyButton();
 
-			foreach (GameObject obj in _animated)
+			foreach (GameObject animatedObject in _animated)
 			{
-				obj.transform.localScale = Vector3.zero;
-				LeanTween.scale(obj, Vector3.one, 1f).setEaseOutElastic();
+				animatedObject.transform.localScale = Vector3.zero;
+				LeanTween.scale(animatedObject, Vector3.one, 1f).setEaseOutElastic();
 			}
 		}
 		public override void Close()
