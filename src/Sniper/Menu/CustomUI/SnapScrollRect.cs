@@ -38,7 +38,7 @@ namespace Sniper.Menu.CustomUI {
 		protected List<GameObject> _animatedObjects { get; private set; }
 		private Vector2[] _elementsPositions;
 		private Vector2[] _elementsScales;
-		private Vector2 _conentAnchoredPosition;
+		private Vector2 _contentAnchoredPosition;
 		private int _selectedElementID;
 		private bool _inited;
 		private bool _isScrollProcessed = false;
@@ -76,19 +76,19 @@ namespace Sniper.Menu.CustomUI {
 				ElementHeight = content.sizeDelta.y;
 			}
 
-			var ts = new List<Transform>(content.GetComponentsInChildren<Transform>());
+			var contentTransforms = new List<Transform>(content.GetComponentsInChildren<Transform>());
 			movementType = MovementType.Unrestricted;
 			var childTransforms = new List<Transform>();
 
-			for ( int i = 0; i < ts.Count; i++ ) {
-				if ( ts[i].parent != content.transform ) {
+			for ( int i = 0; i < contentTransforms.Count; i++ ) {
+				if ( contentTransforms[i].parent != content.transform ) {
 					continue;
 				}
-                var layoutElement = ts[i].GetComponent<LayoutElement>();
+                var layoutElement = contentTransforms[i].GetComponent<LayoutElement>();
                 if ( layoutElement != null && layoutElement.ignoreLayout ) {
                     continue;
                 }
-				childTransforms.Add(ts[i]);
+				childTransforms.Add(contentTransforms[i]);
 			}
 
 			_children = new GameObject[childTransforms.Count];
@@ -112,10 +112,10 @@ namespace Sniper.Menu.CustomUI {
 			_animatedObjects = new List<GameObject>();
 			for ( int i = 0; i < _children.Length; i++ ) {
 				_children[i] = childTransforms[i].gameObject;
-				var r = _children[i].GetComponent<RectTransform>();
-				r.anchorMin = r.anchorMax = new Vector2(0, 0.5f);
-				r.sizeDelta = new Vector2(ElementWidth, ElementHeight);
-                r.anchoredPosition = new Vector3((ElementWidth * i) + ElementWidth * 0.5f + ElementsSpacing * i, 0);
+				var childRect = _children[i].GetComponent<RectTransform>();
+				childRect.anchorMin = childRect.anchorMax = new Vector2(0, 0.5f);
+				childRect.sizeDelta = new Vector2(ElementWidth, ElementHeight);
+                childRect.anchoredPosition = new Vector3((ElementWidth * i) + ElementWidth * 0.5f + ElementsSpacing * i, 0);
 				_elementsPositions[i] = -childTransforms[i].transform.localPosition;
 				var innerTransforms = _children[i].GetComponentsInChildren<Transform>();
 				foreach ( var t in innerTransforms ) {
@@ -126,8 +126,8 @@ namespace Sniper.Menu.CustomUI {
 			}
             if ( _selectedElementID != 0 && !reset ) { // the kept element's position is known once the items are placed
                 _selectedElementID = Mathf.Min(_selectedElementID, _children.Length - 1);
-                _conentAnchoredPosition.x = _elementsPositions[_selectedElementID].x;
-                content.anchoredPosition = _conentAnchoredPosition;
+                _contentAnchoredPosition.x = _elementsPositions[_selectedElementID].x;
+                content.anchoredPosition = _contentAnchoredPosition;
             }
 			
 			_inited = true;
@@ -169,16 +169,16 @@ namespace Sniper.Menu.CustomUI {
                         SelectItem(id);
                     };
                 else {
-                    var buffer = _onInitComplete;
+                    var previousOnInitComplete = _onInitComplete;
                     _onInitComplete = () => {
                         SelectItem(id);
-                        buffer();
+                        previousOnInitComplete();
                     };
                 }
 				return;
 			}
-            _conentAnchoredPosition.x = _elementsPositions[_selectedElementID].x; 
-            content.anchoredPosition = _conentAnchoredPosition;
+            _contentAnchoredPosition.x = _elementsPositions[_selectedElementID].x; 
+            content.anchoredPosition = _contentAnchoredPosition;
 		}
 
 		private void FixedUpdate() {
@@ -206,21 +206,21 @@ namespace Sniper.Menu.CustomUI {
 						}
 					}
 				}
-				var bufferOffset = ElementsSpacing != 0 ? ElementsSpacing : 1;
-				var bufferScale = Mathf.Lerp(ScaleMin, ScaleMax, 1 / (distance / bufferOffset) * ScaleOffset);
-				_elementsScales[i].x = bufferScale;
-				_elementsScales[i].y = bufferScale;
+				var spacing = ElementsSpacing != 0 ? ElementsSpacing : 1;
+				var scale = Mathf.Lerp(ScaleMin, ScaleMax, 1 / (distance / spacing) * ScaleOffset);
+				_elementsScales[i].x = scale;
+				_elementsScales[i].y = scale;
 				_children[i].transform.localScale = _elementsScales[i];
 			}
 			
-			var value = Mathf.Abs(velocity.x);
-			if ( value < VelocityCap && !IsScrolling ) {
+			var speed = Mathf.Abs(velocity.x);
+			if ( speed < VelocityCap && !IsScrolling ) {
 				inertia = false;
-				_conentAnchoredPosition.x = Mathf.SmoothStep(content.anchoredPosition.x,
+				_contentAnchoredPosition.x = Mathf.SmoothStep(content.anchoredPosition.x,
 				                                             _elementsPositions[_selectedElementID].x,
 				                                             SnapSpeed * Time.fixedDeltaTime);
 
-				content.anchoredPosition = _conentAnchoredPosition;
+				content.anchoredPosition = _contentAnchoredPosition;
 				if ( AnimateWiggle ) {
 					var movement = _elementsPositions[_selectedElementID].x - content.anchoredPosition.x;
 					if ( Mathf.Abs(movement) < 50.0f ) {
@@ -247,12 +247,12 @@ namespace Sniper.Menu.CustomUI {
 				angle = -10.0f;
 			}
 			foreach ( var item in _animatedObjects ) {
-				var ea = item.transform.rotation.eulerAngles;
-				if ( ea.z > 180 ) {
-					ea.z -= 360;
+				var eulerAngles = item.transform.rotation.eulerAngles;
+				if ( eulerAngles.z > 180 ) {
+					eulerAngles.z -= 360;
 				}
-				ea.z = Mathf.Lerp(ea.z, angle, 0.1f);
-				item.transform.rotation = Quaternion.Euler(ea);
+				eulerAngles.z = Mathf.Lerp(eulerAngles.z, angle, 0.1f);
+				item.transform.rotation = Quaternion.Euler(eulerAngles);
 			}
 		}
 
