@@ -1,5 +1,6 @@
 namespace Sniper.Menu
 {
+	using Sniper.Misc;
 	using UnityEngine;
 
 	public class BaseMessageBox : MonoBehaviour
@@ -85,7 +86,7 @@ namespace Sniper.Menu
 		protected void AnimateShow()
 		{
 			this.transform.position = new Vector3(_initWorldPos.x, _initWorldPos.y + 1500);
-			LeanTween.moveY(this.gameObject, _initWorldPos.y, 0.5f).setEaseOutCubic().setOnComplete(delegate ()
+			LeanTween.moveY(this.gameObject, _initWorldPos.y, Globals.MessageBoxAnimationTime).setEaseOutCubic().setOnComplete(delegate ()
 			{
 				OnShownAnimation();
 			});
@@ -93,7 +94,7 @@ namespace Sniper.Menu
 
 		protected void AnimateClose(System.Action onComplete)
 		{
-			LeanTween.moveY(this.gameObject, _initWorldPos.y + 1500, 0.5f).setEaseInCubic().setOnComplete(onComplete);
+			LeanTween.moveY(this.gameObject, _initWorldPos.y + 1500, Globals.MessageBoxAnimationTime).setEaseInCubic().setOnComplete(onComplete);
 		}
 
 		protected void PlayShowSound()

@@ -69,11 +69,11 @@ namespace Sniper.Menu {
         }
 
         public virtual float GetShowTransitionTime() {
-            return 0.25f;
+            return Globals.WindowOpenAnimationTime;
         }
 
         public virtual float GetCloseTransitionTime() {
-            return 0.25f;
+            return Globals.WindowCloseAnimationTime;
         }
 
         protected void TriggerWindowClosedEvent() {
