@@ -210,20 +210,20 @@ namespace Sniper.Menu
 
 			bool playerInTable = false;
 
-			for(int i1 = 0; i1 < chosenTable.Contents.Length; i1++)
+			for(int row = 0; row < chosenTable.Contents.Length; row++)
 			{
-				_rates[i1].Init(
-					chosenTable.Contents[i1].Name,
-					chosenTable.Contents[i1].Value,
-					chosenTable.Contents[i1].Position,
-					chosenTable.Contents[i1].Country,
-					chosenTable.Contents[i1].UserID == RequestManager.UserID,
-					chosenTable.Contents[i1].UserID == RequestManager.UserID,
+				_rates[row].Init(
+					chosenTable.Contents[row].Name,
+					chosenTable.Contents[row].Value,
+					chosenTable.Contents[row].Position,
+					chosenTable.Contents[row].Country,
+					chosenTable.Contents[row].UserID == RequestManager.UserID,
+					chosenTable.Contents[row].UserID == RequestManager.UserID,
 					_ratingType == RatingType.FBFriends);
 				
-				if(chosenTable.Contents[i1].UserID == RequestManager.UserID)
+				if(chosenTable.Contents[row].UserID == RequestManager.UserID)
 				{
-					_scrollablePlayerRateLine = _rates[i1];
+					_scrollablePlayerRateLine = _rates[row];
 					playerInTable = true;
 				}
 			}
