@@ -19,7 +19,7 @@ namespace Sniper.Menu
 
 		public void GoToShop()
 		{
-			MenuManager.ShowWindow(BaseWindow.WindowType.WeaponList, MenuManager.WindowShowMode.HidePrevious, (object)_choice);
+			MenuManager.ShowWindow(BaseWindow.WindowType.WeaponList, MenuManager.WindowShowMode.HidePrevious, _choice);
 		}
 		
 	}
