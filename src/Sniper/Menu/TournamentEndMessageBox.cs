@@ -24,8 +24,8 @@ namespace Sniper.Menu
 		
 		public override void Show(object args = null)
 		{
-			object[] arr = (object[])args;
-			Show((string)arr[0], (int)arr[1], (int)arr[2], (int)arr[3], (System.Action)arr[4]);
+			object[] argsArray = (object[])args;
+			Show((string)argsArray[0], (int)argsArray[1], (int)argsArray[2], (int)argsArray[3], (System.Action)argsArray[4]);
 		}
 
 		public override void Close()
