@@ -214,8 +214,8 @@ namespace Sniper.Menu
                 {
                     countryName = name;
                 }
-                var go = Instantiate(_countryButtonPrefab, _countryButtonsContainer);
-                CountryItem item = go.GetComponent<CountryItem>();
+                var countryButton = Instantiate(_countryButtonPrefab, _countryButtonsContainer);
+                CountryItem item = countryButton.GetComponent<CountryItem>();
                 Texture2D flag = FlagLoader.GetFlag(code);
                 item.Init(flag, name, code, this);
             }
