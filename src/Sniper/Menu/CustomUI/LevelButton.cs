@@ -36,7 +36,7 @@ namespace Sniper.Menu.CustomUI
 			_feeText.text = Level.Fee.ToString();
 			_distancesText.text = Level.Distances[0] + "-" + Level.Distances[Level.Distances.Length - 1] + "m";
 			_previewImage.sprite = Sprite.Create(Level.Preview, 
-			                                     new Rect(0f, 0f, (float)Level.Preview.width, (float)Level.Preview.height), 
+			                                     new Rect(0f, 0f, Level.Preview.width, Level.Preview.height), 
 			                                     new Vector2(0.5f, 0.5f));
             _minlevelText.text = "UNLOCKS AT LEVEL " + Level.MinEnterLevel;
 		}

@@ -12,7 +12,7 @@ namespace Sniper.Menu.CustomUI
         // Update is called once per frame
         void Update()
         {
-            if (base.transform.parent.gameObject.activeInHierarchy)
+            if (transform.parent.gameObject.activeInHierarchy)
             {
                 transform.Rotate(Vector3.back * RotationSpeed * Time.deltaTime);
             }
