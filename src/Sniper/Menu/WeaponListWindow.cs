@@ -111,8 +111,8 @@ namespace Sniper.Menu
                 else
                 if (args is Weapon) //Selecting item in arsenal screen
                 {
-                    Weapon item = (Weapon)args;
-                    SelectItem(item.ID);
+                    Weapon weapon = (Weapon)args;
+                    SelectItem(weapon.ID);
                 }
                 else //No arguments, Iron Sight by default
                 {
@@ -165,8 +165,8 @@ namespace Sniper.Menu
 
             for (int i = 0; i < _aimTypeButtons.Length; i++)
             {
-                var image = i == choice ? _aimTypeBackgrounds[1] : _aimTypeBackgrounds[0];
-                _aimTypeButtons[i].GetComponent<Image>().sprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(0.5f, 0.5f), 100, 1, SpriteMeshType.FullRect, new Vector4(37f, 37f, 37f, 0f));
+                var background = i == choice ? _aimTypeBackgrounds[1] : _aimTypeBackgrounds[0];
+                _aimTypeButtons[i].GetComponent<Image>().sprite = Sprite.Create(background, new Rect(0, 0, background.width, background.height), new Vector2(0.5f, 0.5f), 100, 1, SpriteMeshType.FullRect, new Vector4(37f, 37f, 37f, 0f));
                 _aimTypeButtons[i].GetComponentInChildren<Text>().color = i == choice ? Color.black : Color.white;    //Text
                 _aimTypeButtons[i].GetComponentsInChildren<Image>()[1].color = i == choice ? Color.black : Color.white; //Image
 
