@@ -56,8 +56,8 @@ namespace Sniper.Menu
         {
             get
             {
-                string s = PlayerPrefs.GetString("spinDateTicks", "0");
-                return long.Parse(s);
+                string ticksStr = PlayerPrefs.GetString("spinDateTicks", "0");
+                return long.Parse(ticksStr);
             }
             set
             {
@@ -102,7 +102,7 @@ namespace Sniper.Menu
                 if (_buttonTexts[i] != null)
                 _buttonTexts[i].color = _textColors[i == choice ? 0 : 1];
             }
-            _headerBottomLine.color = _headerBottomLineColors[choice == 1 ? 0 : 1];
+            _headerBottomLine.color = _headerBottomLineColors[choice == (int)WheelType.Ads ? 0 : 1];
         }
         public override float GetShowTransitionTime()
         {
@@ -208,7 +208,7 @@ namespace Sniper.Menu
 
                     if (!workingPrizes[chosenItem].IsCrate)
                     {
-                        var currency = (CurrencyType)(prizeDollars > 0 ? 1 : 0);
+                        var currency = prizeDollars > 0 ? CurrencyType.dollars : CurrencyType.coins;
                         var value = prizeDollars > 0 ? prizeDollars : prizeGold;
                         var showApplyButton = wheelType != (int)WheelType.Premium && prizeGold > 0 ? true : false;
                         MenuManager.ShowWindow(BaseWindow.WindowType.ItemRecieved, MenuManager.WindowShowMode.OnTopOfPrevious, new object[] { currency, value, showApplyButton, ("wheel_"+(WheelType)wheelType) });
