@@ -385,16 +385,16 @@ namespace Sniper.Menu
 
             _playerInfo.SetActive(showingWindow.HasPlayerInfo);
 
-            RectTransform t = _headCrossScreenPanel.GetComponent<RectTransform>(); //Panel
+            RectTransform panelRect = _headCrossScreenPanel.GetComponent<RectTransform>(); //Panel
             if(showingWindow.TopPanelAnchorY != Vector2.zero)
             {
-                t.anchorMin = new Vector2(t.anchorMin.x, showingWindow.TopPanelAnchorY.x);
-                t.anchorMax = new Vector2(t.anchorMax.x, showingWindow.TopPanelAnchorY.y);
+                panelRect.anchorMin = new Vector2(panelRect.anchorMin.x, showingWindow.TopPanelAnchorY.x);
+                panelRect.anchorMax = new Vector2(panelRect.anchorMax.x, showingWindow.TopPanelAnchorY.y);
             }
             else
             {
-                t.anchorMin = new Vector2(t.anchorMin.x, 0.875f);
-                t.anchorMax = new Vector2(t.anchorMax.x, 1f);
+                panelRect.anchorMin = new Vector2(panelRect.anchorMin.x, 0.875f);
+                panelRect.anchorMax = new Vector2(panelRect.anchorMax.x, 1f);
             }
 
             if (showingWindow.NonBalanceButtonsOffset != Vector2.zero)
@@ -415,8 +415,8 @@ namespace Sniper.Menu
                 }
             }
 
-            t.anchoredPosition = Vector2.zero;
-            t.sizeDelta = Vector2.zero;
+            panelRect.anchoredPosition = Vector2.zero;
+            panelRect.sizeDelta = Vector2.zero;
 
             LeanTween.alphaCanvas(_balanceButton.transform.parent.GetComponent<CanvasGroup>(), 1f, 0.25f).setOnComplete(() =>
             {
@@ -603,15 +603,15 @@ namespace Sniper.Menu
 
             if (_instance._openedWindows.Count > 0)
             {
-                var t = _instance._openedWindows[_instance._openedWindows.Count - 1];
-                if (t.ShowSounds != null && t.ShowSounds.Length > 0)
+                var topWindow = _instance._openedWindows[_instance._openedWindows.Count - 1];
+                if (topWindow.ShowSounds != null && topWindow.ShowSounds.Length > 0)
                 {
                     SoundManager.PlaySound(SoundManager.Sounds.Woosh_1);
-                    SoundManager.PlaySound(t.ShowSounds[UnityEngine.Random.Range(0, t.ShowSounds.Length)]);
+                    SoundManager.PlaySound(topWindow.ShowSounds[UnityEngine.Random.Range(0, topWindow.ShowSounds.Length)]);
                 }
-                _instance.ControlCrossScreenPanel(t);
-                t.Show();
-                _instance._backgroundChanger.SetBackgroundIfNotTheSame(t.GetBackgroundFileName());
+                _instance.ControlCrossScreenPanel(topWindow);
+                topWindow.Show();
+                _instance._backgroundChanger.SetBackgroundIfNotTheSame(topWindow.GetBackgroundFileName());
             }
         }
 
