@@ -157,15 +157,15 @@ namespace Sniper
                 ExitGames.Client.Photon.Hashtable customProperties = PhotonNetwork.playerList[index].CustomProperties;
                 int weaponID = (int)customProperties["weaponID"];
                 int countryID = (int)customProperties["countryID"];
-                byte[] array = null;
+                byte[] avatar = null;
                 // The avatar is optional because senders add it only when they have an avatar
                 // texture.
                 if (customProperties.ContainsKey("avatar"))
                 {
-                    array = (byte[])customProperties["avatar"];
+                    avatar = (byte[])customProperties["avatar"];
                 }
                 MatchInformation.Instance.Players[index] = new PlayerInfo(playerList[index], false, weaponID, (int)customProperties["level"]);
-                PlayerFound(PhotonNetwork.playerList[index].NickName, (int)customProperties["level"], countryID, weaponID, array);
+                PlayerFound(PhotonNetwork.playerList[index].NickName, (int)customProperties["level"], countryID, weaponID, avatar);
                 return;
             }
             // A bot match leaves the Photon room, so no human can still join it.
@@ -178,7 +178,7 @@ namespace Sniper
             // and a level of 0 in PlayerInfo.
             MatchInformation.Instance.Players[1] = new PlayerInfo(null, true, Utils.CommonUtils.GetRandomBotWeaponOfType(MatchInformation.Instance.GameMode.GetAimType()), 0);
             MatchInformation.Instance.Players[1].Name = Utils.CommonUtils.GetRandomBotName();
-            int[] array2 = {
+            int[] botCountryIds = {
                 271,
                 245,
                 237,
@@ -199,9 +199,9 @@ namespace Sniper
                 151,
                 170
             };
-            // One entry of array2 is picked at random as the bot's country id. The event reports
+            // One entry of botCountryIds is picked at random as the bot's country id. The event reports
             // the bot at the local player's own level, not the 0 stored in PlayerInfo.
-            PlayerFound(MatchInformation.Instance.Players[1].Name, DataHolder.Player.Level, array2[UnityEngine.Random.Range(0, array2.Length)], MatchInformation.Instance.Players[1].WeaponID, null);
+            PlayerFound(MatchInformation.Instance.Players[1].Name, DataHolder.Player.Level, botCountryIds[UnityEngine.Random.Range(0, botCountryIds.Length)], MatchInformation.Instance.Players[1].WeaponID, null);
         }
 
         public static void GoToPractice(int weaponID)
@@ -276,7 +276,7 @@ namespace Sniper
                         RoomOptions roomOptions = new RoomOptions();
                         roomOptions.CustomRoomProperties = customRoomProperties;
                         roomOptions.IsOpen = false;
-                        bool flag = PhotonNetwork.CreateRoom(PhotonNetwork.player.NickName, roomOptions, null);
+                        PhotonNetwork.CreateRoom(PhotonNetwork.player.NickName, roomOptions, null);
                     }
                     else
                     {
@@ -335,17 +335,16 @@ namespace Sniper
             PhotonNetwork.player.SetCustomProperties(hashtable, null, false);
             // The room is named after the Facebook user id. The invisible option keeps it out of
             // random matchmaking, so it can only be joined by this name.
-            string text = AccessToken.CurrentAccessToken.UserId;
+            string roomId = AccessToken.CurrentAccessToken.UserId;
             RoomOptions roomOptions = new RoomOptions();
             roomOptions.IsVisible = false;
             roomOptions.MaxPlayers = 2;
-            ExitGames.Client.Photon.Hashtable hashtable2 = new ExitGames.Client.Photon.Hashtable();
-            hashtable2.Add("level", 1);
-            roomOptions.CustomRoomProperties = hashtable2;
-            bool flag = PhotonNetwork.CreateRoom(text, roomOptions, null);
+            ExitGames.Client.Photon.Hashtable roomProperties = new ExitGames.Client.Photon.Hashtable();
+            roomProperties.Add("level", 1);
+            roomOptions.CustomRoomProperties = roomProperties;
             // CreateRoom returning true means the request was sent. The lobby window opens and
             // _waitingForFriend keeps the bot timer from ever firing.
-            if (flag)
+            if (PhotonNetwork.CreateRoom(roomId, roomOptions, null))
             {
                 MenuManager.ShowWindow(BaseWindow.WindowType.Lobby, MenuManager.WindowShowMode.HidePrevious, null);
                 _waitingForFriend = true;
@@ -353,11 +352,11 @@ namespace Sniper
                 long ticks = System.DateTime.Now.Ticks;
                 // DateTime ticks are 100 ns each, so dividing by 10000 gives milliseconds of local
                 // time.
-                long num = ticks / 10000L;
+                long requestCreateTimeMS = ticks / 10000L;
                 Newtonsoft.Json.Linq.JObject jobject = new Newtonsoft.Json.Linq.JObject();
-                jobject.Add("roomId", text);
+                jobject.Add("roomId", roomId);
                 jobject.Add("level", MatchInformation.Instance.MultiplayerLevel.ID);
-                jobject.Add("requestCreateTimeMS", num);
+                jobject.Add("requestCreateTimeMS", requestCreateTimeMS);
                 return jobject.ToString();
             }
             return "error";
@@ -490,7 +489,7 @@ namespace Sniper
             {
                 timeWaited = -1f;
             }
-            float timeToWait = UnityEngine.Random.Range((float)CompetitorWaitTime * 0.5f, (float)CompetitorWaitTime * 1.5f);
+            float timeToWait = UnityEngine.Random.Range(CompetitorWaitTime * 0.5f, CompetitorWaitTime * 1.5f);
             yield return new WaitForSeconds(0.25f);
             while (timeWaited < timeToWait)
             {
@@ -572,7 +571,7 @@ namespace Sniper
             {
                 "level"
             };
-            bool flag = PhotonNetwork.CreateRoom(null, roomOptions, null);
+            PhotonNetwork.CreateRoom(null, roomOptions, null);
         }
 
         public override void OnPhotonCreateRoomFailed(object[] codeAndMsg)
