@@ -38,9 +38,9 @@ namespace Sniper.Networking
             }
             else
             {
-                var list = new List<NetworkEventHandler>();
-                list.Add(handler);
-                _instance._events.Add(eventType, list);
+                var handlers = new List<NetworkEventHandler>();
+                handlers.Add(handler);
+                _instance._events.Add(eventType, handlers);
             }
         }
 

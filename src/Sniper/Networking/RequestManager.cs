@@ -166,12 +166,12 @@ namespace Sniper.Networking
 				if(!packProceeded && MobileServicesManager.Instance.IsSignedIn)
 				{
 					jObject.Add("call", "Auth");
-					JArray tempArray = new JArray();
-					JObject tempObj = new JObject();
-					tempObj.Add("type", "MobileID");
-					tempObj.Add("value", MobileServicesManager.Instance.MobileID);
-					tempArray.Add(tempObj);
-					jObject.Add(_fieldName, tempArray);
+					JArray authData = new JArray();
+					JObject authId = new JObject();
+					authId.Add("type", "MobileID");
+					authId.Add("value", MobileServicesManager.Instance.MobileID);
+					authData.Add(authId);
+					jObject.Add(_fieldName, authData);
 					request.Response = new AuthResponse();
 					request.Response.OnCompleteWithError = error =>
 					{
@@ -216,12 +216,12 @@ namespace Sniper.Networking
 					else
 					{
 						jObject.Add("call", "Auth");
-						JArray tempArray = new JArray();
-						JObject tempObj = new JObject();
-						tempObj.Add("type", "UserID");
-						tempObj.Add("value", UserID);
-						tempArray.Add(tempObj);
-						jObject.Add(_fieldName, tempArray);
+						JArray authData = new JArray();
+						JObject authId = new JObject();
+						authId.Add("type", "UserID");
+						authId.Add("value", UserID);
+						authData.Add(authId);
+						jObject.Add(_fieldName, authData);
 						request.Response = new AuthResponse();
 						request.Response.OnCompleteWithError = (error) =>
 						{

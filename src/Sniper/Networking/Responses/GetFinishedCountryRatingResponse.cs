@@ -23,12 +23,12 @@ namespace Sniper.Networking.Responses
 
 			if(PlayerPrefs.GetInt("FinishedCountryRatingRewardReceived", -1) != (int)dateEnd)
             {
-				System.Action forseDispatch = () =>
+				System.Action markRewardReceived = () =>
 				{
 					PlayerPrefs.SetInt("FinishedCountryRatingRewardReceived", (int)dateEnd);
 				};
 
-				MessageBoxManager.Show(BaseMessageBox.MessageBoxType.TournamentEnd, new object[]{ "Country rating", playerPosition, playersCount, money, forseDispatch });
+				MessageBoxManager.Show(BaseMessageBox.MessageBoxType.TournamentEnd, new object[]{ "Country rating", playerPosition, playersCount, money, markRewardReceived });
 			}
 		}
 	}

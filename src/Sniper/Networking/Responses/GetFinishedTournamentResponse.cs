@@ -29,12 +29,12 @@ namespace Sniper.Networking.Responses
 
 			if(PlayerPrefs.GetInt(RewardReceivedKey, -1) != (int)dateEnd)
 			{
-				System.Action forseDispatch = () =>
+				System.Action markRewardReceived = () =>
 				{
 					PlayerPrefs.SetInt(RewardReceivedKey, (int)dateEnd);
 				};
 
-				MessageBoxManager.Show(BaseMessageBox.MessageBoxType.TournamentEnd, new object[]{ Title, playerPosition, playersCount, money, forseDispatch });
+				MessageBoxManager.Show(BaseMessageBox.MessageBoxType.TournamentEnd, new object[]{ Title, playerPosition, playersCount, money, markRewardReceived });
 			}
 		}
 	}
