@@ -123,8 +123,7 @@ namespace Sniper.Misc
                         SpecialConditions = specialConditions;
                         if (SpecialConditions.ContainsKey("minValue"))
                         {
-                            var temp = SpecialConditions["minValue"].ToString();
-                            _min = float.Parse(temp);
+                            _min = float.Parse(SpecialConditions["minValue"].ToString());
                             SpecialConditions.Remove("minValue");
                             key += _min;
                         }
@@ -135,8 +134,7 @@ namespace Sniper.Misc
 
                         if (SpecialConditions.ContainsKey("cumulative"))
                         {
-                            var temp = SpecialConditions["cumulative"].ToString();
-                            _cumulative = int.Parse(temp) == 1 ? true : false;
+                            _cumulative = int.Parse(SpecialConditions["cumulative"].ToString()) == 1 ? true : false;
                             SpecialConditions.Remove("cumulative");
                             key += _cumulative ? "1" : "0";
                         }

@@ -45,7 +45,7 @@ namespace Sniper.Misc
         /// Holds friends in the order received. UpdateFriendsRating fills it, and
         /// OnFriendScoreReceived completes it one entry at a time.
         /// </summary>
-        static TableUnit[] _buffer;
+        static TableUnit[] _friends;
 
         public static RatingTable GlobalRating { get; private set; }
         public static RatingTable CountryRating { get; private set; }
@@ -57,9 +57,9 @@ namespace Sniper.Misc
         /// </summary>
         public static void UpdateGlobalRating(TableUnit[] contents, long dateStart, long dateEnd, TableUnit localPlayer)
         {
-            List<TableUnit> buffer = new List<TableUnit>(contents);
-            buffer.Sort();
-            GlobalRating = new RatingTable(buffer.ToArray(), dateStart, dateEnd, "Global Rating");
+            List<TableUnit> sortedContents = new List<TableUnit>(contents);
+            sortedContents.Sort();
+            GlobalRating = new RatingTable(sortedContents.ToArray(), dateStart, dateEnd, "Global Rating");
             GlobalRating.SetLocalPlayer(localPlayer);
         }
 
@@ -71,14 +71,14 @@ namespace Sniper.Misc
         /// </summary>
         public static void UpdateFriendsRating(List<object> friends)
         {
-            _buffer = new TableUnit[friends.Count];
+            _friends = new TableUnit[friends.Count];
             int i = 0;
             foreach (Dictionary<string, object> friend in friends)
             {
-                _buffer[i] = new TableUnit();
-                _buffer[i].Name = (string)friend["name"];
-                _buffer[i].FacebookID = (string)friend["id"];
-                NetworkingObserver.Dispatch(NetworkingEvent.Mock, (RequestManager.RequestType.GetPlayerExpByFacebookID), _buffer[i].FacebookID);
+                _friends[i] = new TableUnit();
+                _friends[i].Name = (string)friend["name"];
+                _friends[i].FacebookID = (string)friend["id"];
+                NetworkingObserver.Dispatch(NetworkingEvent.Mock, RequestManager.RequestType.GetPlayerExpByFacebookID, _friends[i].FacebookID);
                 i++;
             }
             if (friends.Count == 0)
@@ -88,34 +88,34 @@ namespace Sniper.Misc
         }
 
         /// <summary>
-        /// UpdateFriendsRating must run first, because _buffer is null before it. Only the first
+        /// UpdateFriendsRating must run first, because _friends is null before it. Only the first
         /// unit with this ID is updated. The whole board is then rebuilt, so it grows with each
         /// reply and lists only units whose Value is non-negative.
         /// </summary>
         public static void OnFriendScoreReceived(string id, int value, int countryId)
         {
-            for (int i = 0; i < _buffer.Length; i++)
+            for (int i = 0; i < _friends.Length; i++)
             {
-                if (_buffer[i].FacebookID == id)
+                if (_friends[i].FacebookID == id)
                 {
-                    _buffer[i].Value = value;
-                    _buffer[i].Country = countryId;
+                    _friends[i].Value = value;
+                    _friends[i].Country = countryId;
                     break;
                 }
             }
 
-            List<TableUnit> buffer = new List<TableUnit>();
-            for (int i = 0; i < _buffer.Length; i++)
+            List<TableUnit> scoredFriends = new List<TableUnit>();
+            for (int i = 0; i < _friends.Length; i++)
             {
-                if (_buffer[i].Value >= 0)
+                if (_friends[i].Value >= 0)
                 {
-                    buffer.Add(_buffer[i]);
+                    scoredFriends.Add(_friends[i]);
                 }
             }
-            List<TableUnit> big = new List<TableUnit>(buffer);
+            List<TableUnit> rows = new List<TableUnit>(scoredFriends);
             // The local player is appended from Player on every reply, so Player must already be
             // set.
-            big.Add(new TableUnit()
+            rows.Add(new TableUnit()
             {
                 Name = Player.Name,
                 Value = Player.Experience,
@@ -124,34 +124,34 @@ namespace Sniper.Misc
             });
             // After sorting, positions are 1-based in sorted order, so three entries get 1, 2 and
             // 3.
-            big.Sort(TableUnit.CompareByExp);
+            rows.Sort(TableUnit.CompareByExp);
 
 
             int playerPosition = -1;
-            for (int i = 0; i < big.Count; i++)
+            for (int i = 0; i < rows.Count; i++)
             {
-                big[i].Position = i + 1;
-                if (big[i].UserID == _player.ID)
+                rows[i].Position = i + 1;
+                if (rows[i].UserID == _player.ID)
                 {
-                    playerPosition = big[i].Position;
+                    playerPosition = rows[i].Position;
                 }
             }
-            FriendsRating = new RatingTable(big.ToArray(), "Friends Rating");
+            FriendsRating = new RatingTable(rows.ToArray(), "Friends Rating");
         }
 
         public static void UpdateCountryRating(TableUnit[] contents, int country, long dateStart, long dateEnd, TableUnit localPlayer)
         {
-            List<TableUnit> buffer = new List<TableUnit>(contents);
-            buffer.Sort();
-            CountryRating = new RatingTable(country, buffer.ToArray(), dateStart, dateEnd, "Country Rating");
+            List<TableUnit> sortedContents = new List<TableUnit>(contents);
+            sortedContents.Sort();
+            CountryRating = new RatingTable(country, sortedContents.ToArray(), dateStart, dateEnd, "Country Rating");
             CountryRating.SetLocalPlayer(localPlayer);
         }
 
         public static void UpdateTournament(string description, int playerCount, long dateStart, long dateEnd, TableUnit[] contents, TableUnit localPlayer)
         {
-            List<TableUnit> buffer = new List<TableUnit>(contents);
-            buffer.Sort();
-            Tournament = new RatingTable(description, playerCount, dateStart, dateEnd, buffer.ToArray());
+            List<TableUnit> sortedContents = new List<TableUnit>(contents);
+            sortedContents.Sort();
+            Tournament = new RatingTable(description, playerCount, dateStart, dateEnd, sortedContents.ToArray());
             Tournament.SetLocalPlayer(localPlayer);
         }
 

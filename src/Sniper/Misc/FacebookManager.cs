@@ -189,29 +189,29 @@ namespace Sniper.Misc
                 var dictionary = result.ResultDictionary;
                 if (dictionary.ContainsKey("target_url"))
                 {
-                    string str = dictionary["target_url"].ToString();
+                    string targetUrl = dictionary["target_url"].ToString();
 
                     string toParse = "request_ids=";
                     int i = 0;
-                    for (; i < str.Length - toParse.Length; i++)
+                    for (; i < targetUrl.Length - toParse.Length; i++)
                     {
-                        if (str.Substring(i, toParse.Length).Equals(toParse))
+                        if (targetUrl.Substring(i, toParse.Length).Equals(toParse))
                         {
                             break;
                         }
                     }
-                    if (i >= str.Length - toParse.Length)
+                    if (i >= targetUrl.Length - toParse.Length)
                     {
                         return;
                     }
                     i += toParse.Length;
                     int end = i;
-                    while (end < str.Length && str[end] != '&' && str[end] != '%')
+                    while (end < targetUrl.Length && targetUrl[end] != '&' && targetUrl[end] != '%')
                     {
                         end++;
                     }
 
-                    string id = str.Substring(i, end - i);
+                    string id = targetUrl.Substring(i, end - i);
                     FB.API("/" + id + "_" + AccessToken.CurrentAccessToken.UserId, HttpMethod.GET, RequestCallback);
                 }
             }

@@ -154,7 +154,7 @@ namespace Sniper.Misc
                     ProgressAchievement(Achievement.Win100, 1);
                 }
 
-                int points = (int)(MatchInformation.Instance.GetLocalPlayer().CurrentScore);
+                int points = (int)MatchInformation.Instance.GetLocalPlayer().CurrentScore;
                 ProgressAchievement(Achievement.Earn200, points);
                 ProgressAchievement(Achievement.Earn500, points);
                 ProgressAchievement(Achievement.Earn1000, points);
@@ -202,11 +202,11 @@ namespace Sniper.Misc
         {
             if (MatchInformation.Instance.GameMode.GetModeType() == ModeType.Multiplayer || MatchInformation.Instance.GameMode.GetModeType() == ModeType.Career)
             {
-                object[] parameters = ((object[])args);
+                object[] parameters = (object[])args;
                 if ((bool)parameters[0])
                 {
-                    int distance = (int)((float)parameters[2]);
-                    if (distance == Globals.Bullseye || distance == Globals.SecondBullsEye)
+                    int score = (int)(float)parameters[2];
+                    if (score == Globals.Bullseye || score == Globals.SecondBullsEye)
                     {
                         ProgressAchievement(Achievement.Bullseye20, 1);
                         ProgressAchievement(Achievement.Bullseye30, 1);
@@ -250,7 +250,7 @@ namespace Sniper.Misc
 
         public void ProgressAchievement(Achievement achievement, int progress)
         {
-            string target = _ids[((int)achievement) - 1];
+            string target = _ids[(int)achievement - 1];
             if (!IsSignedIn)
             {
                 return;
@@ -289,7 +289,7 @@ namespace Sniper.Misc
 
         public void UnlockAchievement(Achievement achievement)
         {
-            string target = _ids[((int)achievement) - 1];
+            string target = _ids[(int)achievement - 1];
             if (!IsSignedIn)
             {
                 return;
