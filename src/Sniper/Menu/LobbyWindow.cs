@@ -330,7 +330,7 @@ namespace Sniper.Menu
 				profileTexture.Apply();
 				_enemyPlayerAvatar.sprite = Sprite.Create(profileTexture, new Rect(0, 0, profileTexture.width, profileTexture.height), new Vector2(0.5f, 0.5f));
 
-				//Hack for changing the order of players by their ids
+				//The opponent's avatar, in the opponent's slot of the players ordered by their ids
 				MatchInformation.Instance.Players[((MatchInformation.Instance.Players[0].AssosiatedPhotonPlayer.IsLocal) ? 1 : 0)].Avatar = profileTexture;
 			}
 
